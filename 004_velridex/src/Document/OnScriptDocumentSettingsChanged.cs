@@ -1,0 +1,7 @@
+namespace velridex.Document
+{
+    /// <summary>
+    /// Raised when the script document settings change.
+    /// </summary>
+    public delegate void OnScriptDocumentSettingsChanged(ScriptDocumentSettings settings);
+}

@@ -1,0 +1,9 @@
+using velridex.Document;
+
+namespace velridex
+{
+    /// <summary>
+    /// Raised after a script document has been saved.
+    /// </summary>
+    public delegate void OnScriptDocumentSaved(ScriptDocument document);
+}
