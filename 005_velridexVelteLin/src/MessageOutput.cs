@@ -14,6 +14,17 @@ namespace velridex.VelteLin
             WarningQuestion,
             ErrorMessage,
             ErrorQuestion,
+            Normal = Default,
+            Info = InformationMessage,
+            Success = InformationMessage,
+            Question = InformationQuestion,
+            Verification = InformationQuestion,
+            Warning = WarningMessage,
+            YesNo = WarningQuestion,
+            Err = ErrorMessage,
+            Error = ErrorMessage,
+            ERROR = ErrorMessage,
+            ErrorBool = ErrorQuestion,
         }
 
         public static bool IsConsoleOutput;
@@ -24,7 +35,7 @@ namespace velridex.VelteLin
         /// In GUI mode the result is the user's answer: Yes for questions, OK otherwise. In console
         /// mode it is always true, so questions are taken as Yes, and "[Y]" is added to show this.
         /// </summary>
-        public static bool OutputMessage(string msg, MsgType msgType)
+        public static bool OutputMessage(string msg, MsgType msgType = MsgType.Default)
         {
             string caption;
             MessageBoxIcon icon;

@@ -10,7 +10,7 @@ namespace velridex.VelteLin
         /// Returns true with the input unchanged when it is null or whitespace. Returns false with
         /// the input unchanged when it is not well-formed XML.
         /// </summary>
-        public static bool PrettyPrintAndConvertToString(string xmlString, out string resultAsString)
+        public static bool PrettyPrintAndConvertToString(this string xmlString, out string resultAsString)
 
         {
             var xmlAsString = xmlString;

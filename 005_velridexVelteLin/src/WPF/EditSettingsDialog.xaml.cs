@@ -7,6 +7,8 @@ namespace velridex.VelteLin.WPF
 {
     public partial class EditSettingsDialog
     {
+        private System.Windows.Data.XmlDataProvider settingsData => (System.Windows.Data.XmlDataProvider)Resources["settingsData"];
+
         public EditSettingsDialog()
         {
             // GetHbitmap creates a GDI bitmap handle for the window icon.

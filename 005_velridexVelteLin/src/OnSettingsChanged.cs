@@ -1,0 +1,6 @@
+using System;
+
+namespace velridex.VelteLin
+{
+    public delegate void OnSettingsChanged(EventArgs e);
+}
