@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml;
-using NDesk.Options;
+using Mono.Options;
 
 namespace jmeterpp4qv
 {
@@ -29,7 +29,7 @@ namespace jmeterpp4qv
                         {
                             { "i|input=" , "Project file to use as input source (*.xml)" , v => Parameters.InputFile = v } ,
                             { "o|output:" , "Output filename to create from template (*.jmx)" , v => Parameters.OutputFile = v } ,
-                            { "t|template" , "Override the default template file" , v => Parameters.TemplateFile = v } ,
+                            { "t|template=" , "Override the default template file" , v => Parameters.TemplateFile = v } ,
                             { "s|silent" , "Run in silent mode, without any console output" , v => Parameters.Silent = v != null } ,
                             { "r|remove" , "Remove disabled objects from generated file" , v => Parameters.Remove = v != null } ,
                             { "v|verbosive" , "Verbosive output" , v => Parameters.Verbosive = v != null } ,
@@ -395,8 +395,8 @@ namespace jmeterpp4qv
                                 {
                                     case "LOGFILE":
                                         // The substitutions are applied in order. {DATETIME} uses
-                                        // the invariant culture with spaces and colons replaced,
-                                        // which yields a filename-safe stamp.
+                                        // the invariant culture with spaces, colons and slashes
+                                        // replaced, which yields a filename-safe stamp.
                                         userDefinedVariables[i , 1] =
                                             userDefinedVariables[i , 1].Replace("\\" , "/")
                                                 // Scriptname can be used for distinction if multiple samples in the same logfile
@@ -408,7 +408,7 @@ namespace jmeterpp4qv
                                                 .Replace("{RAMPUP}" , "${__P(vRampup," + threadSettings[0 , 1] + ")}")
                                                 .Replace("{LOOPCOUNT}" , "${__P(vLoopCount," + threadSettings[0 , 2] + ")}")
                                                 .Replace("{DURATION}" , "${__P(vDuration," + threadSettings[0 , 3] + ")}")
-                                                .Replace("{DATETIME}",DateTime.Now.ToString(CultureInfo.InvariantCulture).Replace(" ","_").Replace(":",".")); // Parse time for logname
+                                                .Replace("{DATETIME}",DateTime.Now.ToString(CultureInfo.InvariantCulture).Replace(" ","_").Replace(":",".").Replace("/","-")); // Parse time for logname
 
                                         break;
                                     case "STANDARDRAND":
@@ -1457,11 +1457,8 @@ namespace jmeterpp4qv
                         if ( newNode.Attributes != null )
                             newNode.Attributes["enabled"].Value =
                                 searchFromFileTrue.ToString(CultureInfo.InvariantCulture);
-                        // Setting InnerText replaces all child markup of the node with a single
-                        // text node. The InnerXml replace below therefore works on whatever text
-                        // remains.
                         if ( newNode.InnerText.Contains("_SEARCHFROMFILE_") )
-                            newNode.InnerText = newNode.InnerText.Replace("_SEARCHFROMFILE_",
+                            newNode.InnerXml = newNode.InnerXml.Replace("_SEARCHFROMFILE_",
                                 !string.IsNullOrWhiteSpace(current.SearchFromFile) ? current.SearchFromFile : "FALSE");
                         // The search file path is built relative to the JMeter wdir property. For
                         // example, a SearchString of terms.csv becomes
