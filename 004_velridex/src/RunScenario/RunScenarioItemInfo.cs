@@ -7,7 +7,7 @@ using qv.Properties;
 using velridex.VelteLin;
 using velridex.DravaLix;
 using velridex.DravaLix.Helpers;
-using velridex.DravaLix.LogGetter;
+using static velridex.DravaLix.LogGetter;
 
 namespace velridex.RunScenario
 {

@@ -97,10 +97,10 @@ namespace velridex.DravaLix.wpf
             }
             catch (Exception excp)
             {
-                MessageOutput.OutputMessage(string.Format(Properties.Resources.Error_saving_server_info_to___, savePath, Environment.NewLine, excp.Message), MessageOutput.MsgType.Error);
+                MessageOutput.OutputMessage(string.Format(Properties.Resources.Error_saving_server_info_to___, savePath) + Environment.NewLine + excp.Message, MessageOutput.MsgType.Error);
                 return;
             }
-            MessageOutput.OutputMessage(Properties.Resources.File_saved + savePath, MessageOutput.MsgType.Success);
+            MessageOutput.OutputMessage(string.Format(Properties.Resources.File_saved, savePath), MessageOutput.MsgType.Success);
             // The window closes only after a successful write; every error path returns and keeps
             // it open for correction.
             Close();
