@@ -21,6 +21,7 @@ namespace System.Windows.Controls
       nameof(Populating), RoutingStrategy.Bubble, typeof(PopulatingEventHandler), typeof(AutoCompleteBox));
 
     private IEnumerable _source;
+    private bool _populating;
 
     public AutoCompleteBox()
     {
@@ -59,7 +60,14 @@ namespace System.Windows.Controls
       var text = Text ?? string.Empty;
       var items = (_source ?? Enumerable.Empty<object>()).Cast<object>()
         .Where(i => Matches(Convert.ToString(i), text)).ToList();
+      // A new list drops the selected item, which would blank the text: the typed text is kept.
+      _populating = true;
       base.ItemsSource = items;
+      if (Text != text)
+      {
+        Text = text;
+      }
+      _populating = false;
       IsDropDownOpen = IsKeyboardFocusWithin && items.Count > 0;
     }
 
@@ -76,6 +84,10 @@ namespace System.Windows.Controls
     private void OnEditorTextChanged(object sender, TextChangedEventArgs e)
     {
       e.Handled = true;
+      if (_populating)
+      {
+        return;
+      }
       RaiseEvent(new RoutedEventArgs(TextChangedEvent, this));
       var populating = new PopulatingEventArgs(Text, PopulatingEvent);
       RaiseEvent(populating);
