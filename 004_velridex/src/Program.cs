@@ -14,8 +14,6 @@ using MessageBox = System.Windows.Forms.MessageBox;
 
 namespace velridex
 {
-  public delegate void OnScriptDocumentSaved(ScriptDocument scriptDocument);
-
   static class Program
   {
     internal static ProgramManager ProgramManager { get; private set; }

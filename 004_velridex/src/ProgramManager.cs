@@ -222,7 +222,7 @@ namespace velridex
         MessageOutput.OutputMessage(Properties.Resources.Warning_NoOpenDocumentAction, MessageOutput.MsgType.Warning);
       // Under NTLM both the inline headers and the header file are checked, each giving its own
       // warning.
-      if (ScriptDocument.Variables.Authentication == Document.Variables.AuthenticationType.NTLM)
+      if (ScriptDocument.Variables.Authentication == Document.ScriptVariables.AuthenticationType.NTLM)
       {
         if (String.IsNullOrEmpty(ScriptDocument.Variables.Headers))
           MessageOutput.OutputMessage("No headers defined in script", MessageOutput.MsgType.Warning);

@@ -5,7 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Xml;
-using qv.Properties;
+using velridex.Properties;
 using velridex.VelteLin;
 using velridex.VelteLin.Forms;
 using velridex.UserControls;

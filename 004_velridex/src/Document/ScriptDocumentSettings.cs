@@ -5,8 +5,6 @@ using velridex.VelteLin;
 using System;
 
 namespace velridex.Document {
-    public delegate void OnScriptDocumentSettingsChanged(ScriptDocumentSettings settings);
-
     public class ScriptDocumentSettings : IScriptDocumentXmlSerializable {
         private string _documentUrl;
 

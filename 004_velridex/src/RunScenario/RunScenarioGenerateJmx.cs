@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using qv.Properties;
+using velridex.Properties;
 using velridex.VelteLin;
 using velridex.VelteLin.Forms;
 using MsgBox = System.Windows.Forms.MessageBox;

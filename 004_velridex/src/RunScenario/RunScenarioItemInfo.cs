@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
-using qv.Properties;
+using velridex.Properties;
 using velridex.VelteLin;
 using velridex.DravaLix;
 using velridex.DravaLix.Helpers;

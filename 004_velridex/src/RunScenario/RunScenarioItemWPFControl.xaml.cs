@@ -18,7 +18,7 @@ using Environment = System.Environment;
 using Thickness = System.Windows.Thickness;
 using Path = System.IO.Path;
 using TextBlock = System.Windows.Controls.TextBlock;
-using Properties = qv.Properties;
+using Properties = velridex.Properties;
 
 namespace velridex.RunScenario
 {

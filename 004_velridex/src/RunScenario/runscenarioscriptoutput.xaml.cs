@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using velridex.VelteLin;
-using qv.Properties;
+using velridex.Properties;
 
 namespace velridex.RunScenario
 {

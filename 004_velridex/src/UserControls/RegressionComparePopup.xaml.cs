@@ -11,7 +11,7 @@ using System.Windows.Forms.Integration;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using velridex.VelteLin;
-using qv.Properties;
+using velridex.Properties;
 using System.Windows.Media.Imaging;
 using Microsoft.Win32;
 

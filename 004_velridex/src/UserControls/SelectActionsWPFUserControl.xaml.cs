@@ -9,7 +9,7 @@ using velridex.Document;
 using velridex.Document.impl;
 using velridex.Parser;
 using velridex.VelteLin;
-using qv.Properties;
+using velridex.Properties;
 
 
 namespace velridex.UserControls

@@ -1,4 +1,4 @@
-using qv.General;
+using velridex.General;
 using velridex.VelteLin;
 using System;
 using System.Collections.Generic;
@@ -211,8 +211,8 @@ namespace velridex.Actions.Configuration
             return new ActionConfig
             {
                 Mapping = mapping,
-                ScenarioActionType = Type.GetType("qv.Document.ScenarioAction"),
-                View = { ViewType = Type.GetType("qv.Actions.Views.SimpleScenarioActionView") }
+                ScenarioActionType = Type.GetType("velridex.Document.ScenarioAction"),
+                View = { ViewType = Type.GetType("velridex.Actions.Views.SimpleScenarioActionView") }
             };
         }
     }

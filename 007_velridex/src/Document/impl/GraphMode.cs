@@ -1,6 +1,6 @@
 namespace velridex.Document.impl {
   /// <summary>
-  /// Display form of an object: normal, pivot table or straight table.
+  /// Display form of an object: normal, pivot table, straight table or analyzer.
   /// </summary>
-  public enum GraphMode { Normal, Pivottable, Straighttable };
+  public enum GraphMode { Normal, Pivottable, Straighttable, Analyzer };
 }
