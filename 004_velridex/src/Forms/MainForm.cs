@@ -21,8 +21,10 @@ namespace velridex.Forms
     internal readonly TabControl tabControlMain = new TabControl { Dock = DockStyle.Fill };
     private readonly ScriptDocument _document;
     private readonly ScriptPropertiesUserControl _scriptProperties;
-    private readonly SelectActionsWPFUserControl _selectActions;
-    private readonly RunScriptsUserControlWPF _runScripts;
+    // The WPF controls are reached through their hosts, so no field of this form has a WPF type
+    // and the form's type loads where WPF does not (the document model refers to it).
+    private readonly Control _selectActionsHost;
+    private readonly Control _runScriptsHost;
     private readonly TabPage _tabRun;
     private readonly ToolStripMenuItem _collectLogsItem;
 
@@ -34,15 +36,15 @@ namespace velridex.Forms
       StartPosition = FormStartPosition.CenterScreen;
 
       _scriptProperties = new ScriptPropertiesUserControl(document) { Dock = DockStyle.Fill };
-      _selectActions = new SelectActionsWPFUserControl(document);
-      _runScripts = new RunScriptsUserControlWPF();
+      _selectActionsHost = new ElementHost { Dock = DockStyle.Fill, Child = new SelectActionsWPFUserControl(document) };
+      _runScriptsHost = new ElementHost { Dock = DockStyle.Fill, Child = new RunScriptsUserControlWPF() };
 
       var tabProperties = new TabPage(Resources.MainForm_TabProperties) { Name = "tabProperties", AutoScroll = true };
       tabProperties.Controls.Add(_scriptProperties);
       var tabActions = new TabPage(Resources.MainForm_TabActions) { Name = "tabActions" };
-      tabActions.Controls.Add(new ElementHost { Dock = DockStyle.Fill, Child = _selectActions });
+      tabActions.Controls.Add(_selectActionsHost);
       _tabRun = new TabPage(Resources.MainForm_TabRun) { Name = "tabRun" };
-      _tabRun.Controls.Add(new ElementHost { Dock = DockStyle.Fill, Child = _runScripts });
+      _tabRun.Controls.Add(_runScriptsHost);
       tabControlMain.TabPages.AddRange(new[] { tabProperties, tabActions, _tabRun });
 
       var menu = new MenuStrip();
@@ -74,6 +76,10 @@ namespace velridex.Forms
       GuiSettings.SettingsChanged += args => UpdateLogCollectionItem();
       UpdateLogCollectionItem();
     }
+
+    private SelectActionsWPFUserControl SelectActions => (SelectActionsWPFUserControl)((ElementHost)_selectActionsHost).Child;
+
+    private RunScriptsUserControlWPF RunScripts => (RunScriptsUserControlWPF)((ElementHost)_runScriptsHost).Child;
 
     private static ToolStripMenuItem Menu(string text, params ToolStripItem[] items)
     {
@@ -115,12 +121,12 @@ namespace velridex.Forms
     public void SetInitialRunSettingsForScriptType(string type)
     {
       _scriptProperties.SetInitialRunSettingsForScriptType(type);
-      _selectActions.SetInitialRunSettingsForScriptType(type);
+      SelectActions.SetInitialRunSettingsForScriptType(type);
     }
 
     public void UpdateCommonComponentsOnOpenOrNew()
     {
-      _selectActions.OnNewOrOpen();
+      SelectActions.OnNewOrOpen();
       _scriptProperties.UpdateRunSettings();
       SetTitle(_document);
     }
@@ -172,14 +178,14 @@ namespace velridex.Forms
       if (!Program.ProgramManager.SaveScriptDocument() || string.IsNullOrEmpty(_document.FilePath))
         return;
       tabControlMain.SelectedTab = _tabRun;
-      _document.ExecuteScript(_runScripts, true);
+      _document.ExecuteScript(RunScripts, true);
     }
 
     private void ScriptDocumentSaved(ScriptDocument document)
     {
       document.IsSaved = true;
       // Items in the run list that point at the saved file show its new settings.
-      _runScripts.UpdateRunScenarioVisualItems();
+      RunScripts.UpdateRunScenarioVisualItems();
     }
 
     private void UpdateLogCollectionItem()
@@ -197,7 +203,7 @@ namespace velridex.Forms
         e.Cancel = true;
         return;
       }
-      _runScripts.AbortScenario();
+      RunScripts.AbortScenario();
     }
   }
 }
