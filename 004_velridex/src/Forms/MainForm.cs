@@ -60,7 +60,7 @@ namespace velridex.Forms
         Item(Resources.MainForm_MenuRun, RunScript, Keys.F5)));
       _collectLogsItem = Item(Resources.MainForm_MenuCollectLogs, () => ShowWindow(new LogGetterWPFWindow()));
       menu.Items.Add(Menu(Resources.MainForm_MenuTools,
-        Item(Resources.MainForm_MenuCompareRegression, () => ShowWindow(new RegressionComparePopup())),
+        Item(Resources.MainForm_MenuCompareRegression, () => new RegressionComparePopup().Show()),
         Item(Resources.MainForm_MenuServerInfo, () => ShowWindow(new GetServerInfoPopup())),
         _collectLogsItem,
         new ToolStripSeparator(),
@@ -93,6 +93,9 @@ namespace velridex.Forms
       return new ToolStripMenuItem(text, null, (s, e) => action()) { ShortcutKeys = keys };
     }
 
+    /// <summary>
+    /// Shows a WPF window modeless; keyboard input reaches it only with the interop enabled.
+    /// </summary>
     private static void ShowWindow(System.Windows.Window window)
     {
       ElementHost.EnableModelessKeyboardInterop(window);

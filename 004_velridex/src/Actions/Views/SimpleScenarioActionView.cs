@@ -88,15 +88,20 @@ namespace velridex.Actions.Views
             _sheet = root;
             foreach (var component in _components)
             {
+                // The chosen value survives the new item list, e.g. an object id not on the sheet.
+                var value = component.Value;
                 component.ClearItems();
-                if (root == null)
-                    continue;
-                string types;
-                var allowed = component.Parameters != null && component.Parameters.TryGetValue("objecttypes", out types)
-                    ? types.Split(',').Select(t => t.Trim().ToLowerInvariant()).ToList()
-                    : null;
-                component.AddItems(root.Children.Where(item => item != null && item.Type != null &&
-                    (allowed == null || allowed.Contains(item.Type.ToLowerInvariant()))).ToList());
+                if (root != null)
+                {
+                    string types;
+                    var allowed = component.Parameters != null && component.Parameters.TryGetValue("objecttypes", out types)
+                        ? types.Split(',').Select(t => t.Trim().ToLowerInvariant()).ToList()
+                        : null;
+                    component.AddItems(root.Children.Where(item => item != null && item.Type != null &&
+                        (allowed == null || allowed.Contains(item.Type.ToLowerInvariant()))).ToList());
+                }
+                if (!string.IsNullOrEmpty(value) && string.IsNullOrEmpty(component.Value))
+                    component.Value = value;
             }
         }
 
