@@ -464,7 +464,7 @@ namespace velridex.Document {
                 output.Start(true);
             }
             catch (FileNotFoundException) {
-                MessageBox.Show(string.Format("{0}{1}\\{2}", Resources.Could_not_find_file_, process.StartInfo.WorkingDirectory, process.StartInfo.FileName),Resources.Error, MessageBoxButtons.OK);
+                MessageBox.Show(Resources.Could_not_find_file_ + process.StartInfo.FileName, Resources.Error, MessageBoxButtons.OK);
             }
             catch (Exception ei) {
                 Logger.Log(ei.Message);

@@ -73,9 +73,8 @@ namespace velridex.RunScenario
             }
             catch (FileNotFoundException)
             {
-                // FileName already holds the full generator path, so this message repeats the
-                // working directory before it.
-                var value = $"{Resources.Could_not_find_file_}{generateJmxProcess.StartInfo.WorkingDirectory}\\{generateJmxProcess.StartInfo.FileName}";
+                // FileName already holds the full generator path.
+                var value = $"{Resources.Could_not_find_file_}{generateJmxProcess.StartInfo.FileName}";
                 if (taboutput == null)
                 {
                     MsgBox.Show(value, Resources.Error, MsgBoxButton.OK, MsgBoxIcon.Error);

@@ -245,8 +245,7 @@ namespace velridex.UserControls
 
             // The timer type is found by its display text in the action list, so DefaultTimerType
             // must match an entry's text exactly.
-            var item = ctrl2.ddlActions.Items.Cast<object>().Where(entry => entry.ToString().Equals(uTimerStr))
-                .ElementAt(0);
+            var item = ctrl2.ddlActions.Items.Cast<object>().FirstOrDefault(entry => entry.ToString().Equals(uTimerStr));
 
             if (item == null)
             {

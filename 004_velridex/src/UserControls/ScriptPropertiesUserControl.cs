@@ -327,9 +327,9 @@ namespace velridex.UserControls
       // picker at 0.
       bool infiniteLoopCount = _document.Settings.Thread.LoopCount < 0;
       bool infiniteDuration = _document.Settings.Thread.Duration < 0;
-      cbInfiniteDuration.CheckStateChanged -= cbInfiniteDuration_CheckStateChanged;
+      cbInfiniteLoopCount.CheckStateChanged -= cbInfiniteLoopCount_CheckStateChanged;
       cbInfiniteLoopCount.Checked = infiniteLoopCount;
-      cbInfiniteDuration.CheckStateChanged += cbInfiniteDuration_CheckStateChanged;
+      cbInfiniteLoopCount.CheckStateChanged += cbInfiniteLoopCount_CheckStateChanged;
 
       pickerLoopCount.Enabled = !infiniteLoopCount;
       pickerLoopCount.ValueChanged -= pickerLoopCount_ValueChanged;

@@ -330,8 +330,8 @@ namespace velridex.UserControls
 				cbSaveBinaryFiles.Visibility = Visibility.Visible;
 				cbSaveBinaryFiles.IsEnabled = true;
 				cbSaveBinaryFiles.IsChecked = (false);
-				cbSaveBinaryFiles.Checked -= cbSaveBinaryFiles_Checked;
-				cbSaveBinaryFiles.Unchecked -= cbSaveBinaryFiles_Unchecked;
+				cbSaveBinaryFiles.Checked += cbSaveBinaryFiles_Checked;
+				cbSaveBinaryFiles.Unchecked += cbSaveBinaryFiles_Unchecked;
 			}
 			else
 			{
@@ -371,8 +371,8 @@ namespace velridex.UserControls
 				cbSaveBinaryFiles.Visibility = Visibility.Hidden;
 				cbSaveBinaryFiles.IsEnabled = false;
 				cbSaveBinaryFiles.IsChecked = (false);
-				cbSaveBinaryFiles.Checked -= cbSaveBinaryFiles_Checked;
-				cbSaveBinaryFiles.Unchecked -= cbSaveBinaryFiles_Unchecked;
+				cbSaveBinaryFiles.Checked += cbSaveBinaryFiles_Checked;
+				cbSaveBinaryFiles.Unchecked += cbSaveBinaryFiles_Unchecked;
 			}
 		}
 
@@ -508,7 +508,11 @@ namespace velridex.UserControls
 				return;
 
 			string path = txtTopLayout.Text;
-			OpenFolderBrowserDialog(ref path);
+			if (OpenFolderBrowserDialog(ref path) == System.Windows.Forms.DialogResult.OK)
+			{
+				txtTopLayout.Text = path;
+				LoadDocument();
+			}
 		}
 
 		private void txtTopLayout_TextChanged(object sender, TextChangedEventArgs e)
