@@ -123,6 +123,35 @@ namespace tests
         }
 
         [Fact]
+        public void OldDocumentGetsSectionAccessAndNewTimerAttributes()
+        {
+            var xml = new XmlDocument();
+            xml.LoadXml(@"<script method='JMeter' type='LoadScript' qlikview='11'><settings><document url='http://vs/'/>
+<thread duration='-1' loopcount='1' rampup='1' threadcount='1'/></settings><variables><set name='HEADERFILE' value='users.csv' headers='USER'/></variables>
+<scenario><generic action='Open Document with SA'/><generic action='Timer Delay - UniformTimer' timer='10' deviation='5'/></scenario></script>");
+            var doc = new ScriptDocument();
+            Assert.True(doc.LoadFromXML(xml, null));
+            Assert.True(doc.Variables.UseSectionAccess);
+            Assert.Equal("users.csv", doc.Variables.SectionAccessFile);
+            Assert.Equal("Open Document", doc.Scenario[0].Config.Mapping);
+            Assert.Equal(new object[] { "10", "15" }, new[] { doc.Scenario[1].Properties["min"], doc.Scenario[1].Properties["max"] });
+        }
+
+        [Fact]
+        public void BasicAuthenticationDocumentCarriesNoHeaders()
+        {
+            var doc = Load(Path.Combine(GuiGenerator, "default.xml"));
+            doc.Variables.Authentication = ScriptVariables.AuthenticationType.Anonymous;
+            var xml = new XmlDocument();
+            doc.ToXML(xml);
+            Assert.Equal("", xml.SelectSingleNode("//set[@name='HEADERFILE']/@headers").Value);
+            Assert.Equal("TRUE", xml.SelectSingleNode("//set[@name='BASICAUTHENTICATION']/@usebasicauth").Value);
+            var reloaded = new ScriptDocument();
+            Assert.True(reloaded.LoadFromXML(xml, null));
+            Assert.True(reloaded.Variables.UseBasicAuthentication);
+        }
+
+        [Fact]
         public void ActionForbiddenForScriptTypeIsReported()
         {
             // Messages (here: no settings file beside the test runner) go to the console, silenced.
