@@ -183,7 +183,7 @@ namespace velridex.Parser.Xml
 
                 //Here we decide that object is a cyclic graph/chart if there exist <CycleGroup> <PseudoType> with text IS_CYCLIC_GROUP in the object
                 var cyclicPseudoTypeNode =
-                    xDoc.SelectSingleNode("/GraphProperties/Dimensions/ChartDimensionDataDef/PseudoDef[Type='IS_CYCLIC_GROUP']");
+                    xDoc.SelectSingleNode("/GraphProperties/Dimensions/ChartDimensionDataDef/PseudoDef[PseudoType='IS_CYCLIC_GROUP']");
                 if ((cyclicNode != null) || (cyclicPseudoTypeNode != null))
                 {
                     var obj = new QvSheetItem(node.ObjectId) { Type = ttype + "CyclicObject", Name = node.Name, ParentSheet = sheet };

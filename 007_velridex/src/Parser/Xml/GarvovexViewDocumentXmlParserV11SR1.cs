@@ -212,7 +212,7 @@ namespace velridex.Parser.Xml
                 //	  DimensionFrozen?, PseudoDef?)>
 
                 //Here we decide that object is a cyclic graph/chart if there exist <CycleGroup> <PseudoType> with text IS_CYCLIC_GROUP in the object
-                var cyclicPseudoTypeNode = objXDoc.SelectSingleNode("/GraphProperties/Dimensions/ChartDimensionDataDef/PseudoDef[Type='IS_CYCLIC_GROUP']");
+                var cyclicPseudoTypeNode = objXDoc.SelectSingleNode("/GraphProperties/Dimensions/ChartDimensionDataDef/PseudoDef[PseudoType='IS_CYCLIC_GROUP']");
                 if ((cyclicNode != null) || (cyclicPseudoTypeNode != null))
                 {
                     // The type is built from the lowercased type, for example "graphCyclicObject"
