@@ -507,12 +507,7 @@ namespace velridex.UserControls
 			if (LoadDocument())
 				return;
 
-			string path = txtTopLayout.Text;
-			if (OpenFolderBrowserDialog(ref path) == System.Windows.Forms.DialogResult.OK)
-			{
-				txtTopLayout.Text = path;
-				LoadDocument();
-			}
+			btnBrowseTopLayout_Click(sender, e);
 		}
 
 		private void txtTopLayout_TextChanged(object sender, TextChangedEventArgs e)
