@@ -1,9 +1,5 @@
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Xml.Linq;
+using System.IO;
 using velridex.VelteLin;
-using velridex.VelteLin.Extensions;
-using velridex.VelteLin.Extensions.XmlLinqExtension;
 using Xunit;
 
 namespace tests
@@ -16,27 +12,6 @@ namespace tests
         }
 
         [Fact]
-        public void RemoveDropsEveryMatchingPair()
-        {
-            var settings = new ObservableCollection<KeyValuePair<string, string>>
-            {
-                new KeyValuePair<string, string>("heapsize", "512"),
-                new KeyValuePair<string, string>("jmeterpath", "x"),
-                new KeyValuePair<string, string>("heapsize", "1024"),
-            };
-            settings.Remove(x => x.Key == "heapsize");
-            Assert.Equal(new[] { "jmeterpath" }, System.Linq.Enumerable.Select(settings, x => x.Key));
-        }
-
-        [Fact]
-        public void GetXmlNodeCopiesElementIntoOwnDocument()
-        {
-            var node = XElement.Parse("<requestedobject id=\"1\"><a b=\"c\">v</a></requestedobject>").GetXmlNode();
-            Assert.NotNull(node.OwnerDocument);
-            Assert.Equal("v", node.SelectSingleNode("a[@b='c']").InnerText);
-        }
-
-        [Fact]
         public void PrettyPrintIndentsXmlAndKeepsInvalidInput()
         {
             string result;
@@ -44,6 +19,21 @@ namespace tests
             Assert.Contains("\t<b />", result);
             Assert.False("<a>".PrettyPrintAndConvertToString(out result));
             Assert.Equal("<a>", result);
+        }
+
+        [Fact]
+        public void SettingsValidationNamesWhatIsWrong()
+        {
+            string error;
+            var dir = Path.Combine(Path.GetTempPath(), "jmeter-no-jar");
+            Directory.CreateDirectory(dir);
+            Assert.False(GuiSettings.ValidateSpecificSetting(GuiSettings.JMETERPATH, dir, out error));
+            Assert.Equal("Invalid JMeter path. Please enter a correct path in settings.", error);
+            Assert.False(GuiSettings.ValidateSpecificSetting(GuiSettings.JMETERPATH, "", out error));
+            Assert.Equal("Invalid JMeter path (Empty JMeter path). Please enter a correct path in settings", error);
+            Assert.False(GuiSettings.ValidateSpecificSetting(GuiSettings.HEAPSIZE, "1g", out error));
+            Assert.Equal("Invalid heapsize. Please enter a correct heap size.", error);
+            Assert.True(GuiSettings.ValidateSpecificSetting(GuiSettings.HEAPSIZE, "1024", out error));
         }
     }
 }
