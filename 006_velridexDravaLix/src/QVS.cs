@@ -16,7 +16,6 @@ namespace velridex.DravaLix {
 
 		public event EventHandler<ReceivedDataEventArgs> DataReceived = delegate { };
 
-		public string Host { get; private set; }
 		public string LogFolder { get; private set; }
 		public int CountLogFiles { get; private set; }
 		public IEnumerable<string> PerfmonOutputFolders { get; private set; } = new List<string>();
@@ -29,12 +28,12 @@ namespace velridex.DravaLix {
 		/// Returns false when the host's settings folder cannot be read or holds no server folder.
 		/// </summary>
 		public bool Init(string serviceId) {
-			Host = serviceId.Substring(serviceId.IndexOf('@') + 1).Trim();
-			string settingsFolder = _helper.GetAppSettingsFolder(Host);
+			string host = serviceId.Substring(serviceId.IndexOf('@') + 1).Trim();
+			string settingsFolder = _helper.GetAppSettingsFolder(host);
 			if (settingsFolder == null) {
 				return false;
 			}
-			var logFolder = new DirectoryInfo(ToHostPath(Host, settingsFolder) + "\\" + SERVER_SETTINGS_FOLDER);
+			var logFolder = new DirectoryInfo(ToHostPath(host, settingsFolder) + "\\" + SERVER_SETTINGS_FOLDER);
 			if (!logFolder.Exists) {
 				Status($"QVS folder not found: {logFolder.FullName}");
 				Logger.Log($"QVS::Init: folder not found for {serviceId}: {logFolder.FullName}");
@@ -45,7 +44,7 @@ namespace velridex.DravaLix {
 			CountLogFiles = logFolder.GetFiles("*.*", SearchOption.AllDirectories)
 				.Count(f => (f.Extension.Equals(".log", StringComparison.OrdinalIgnoreCase) || f.Extension.Equals(".txt", StringComparison.OrdinalIgnoreCase))
 					&& (f.Name.ToLowerInvariant().StartsWith("events_") || f.Name.ToLowerInvariant().StartsWith("sessions_")));
-			PerfmonOutputFolders = _helper.GetPerformanceCountersOutputFolders(Host).Select(folder => ToHostPath(Host, folder)).ToList();
+			PerfmonOutputFolders = _helper.GetPerformanceCountersOutputFolders(host).Select(folder => ToHostPath(host, folder)).ToList();
 			return true;
 		}
 

@@ -178,7 +178,7 @@ namespace velridex.Forms
     /// </summary>
     private void RunScript()
     {
-      if (!Program.ProgramManager.SaveScriptDocument() || string.IsNullOrEmpty(_document.FilePath))
+      if (!Program.ProgramManager.SaveScriptDocument())
         return;
       tabControlMain.SelectedTab = _tabRun;
       _document.ExecuteScript(RunScripts, true);

@@ -18,7 +18,6 @@ namespace velridex.Actions.Views
     public class SimpleScenarioActionView : StackPanel, IActionView
     {
         protected IScenarioAction Action;
-        protected IQvDocument QvDocument;
         private readonly List<IActionViewComponent> _components = new List<IActionViewComponent>();
         private readonly WrapPanel _componentPanel = new WrapPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(24, 0, 0, 0) };
         private IQvSheet _sheet;
@@ -33,8 +32,6 @@ namespace velridex.Actions.Views
             Children.Add(_componentPanel);
         }
 
-        protected IEnumerable<IActionViewComponent> Components => _components;
-
         public void SetAction(IScenarioAction action)
         {
             Action = action;
@@ -42,7 +39,6 @@ namespace velridex.Actions.Views
 
         public virtual void Init(IQvDocument document = null)
         {
-            QvDocument = document;
             foreach (var elementConfig in Action.Config.View.Elements.Where(e => e.ElementType != null))
             {
                 try
