@@ -7,7 +7,6 @@ using velridex.Document;
 using velridex.DravaLix.wpf;
 using velridex.Properties;
 using velridex.UserControls;
-using velridex.VelteLin;
 using velridex.VelteLin.WPF;
 
 namespace velridex.Forms
@@ -26,7 +25,6 @@ namespace velridex.Forms
     private readonly Control _selectActionsHost;
     private readonly Control _runScriptsHost;
     private readonly TabPage _tabRun;
-    private readonly ToolStripMenuItem _collectLogsItem;
 
     public MainForm(ScriptDocument document)
     {
@@ -58,11 +56,10 @@ namespace velridex.Forms
       menu.Items.Add(Menu(Resources.MainForm_MenuScript,
         Item(Resources.MainForm_MenuGenerate, ScriptDocument.ExportScript, Keys.F6),
         Item(Resources.MainForm_MenuRun, RunScript, Keys.F5)));
-      _collectLogsItem = Item(Resources.MainForm_MenuCollectLogs, () => ShowWindow(new LogGetterWPFWindow()));
       menu.Items.Add(Menu(Resources.MainForm_MenuTools,
         Item(Resources.MainForm_MenuCompareRegression, () => new RegressionComparePopup().Show()),
         Item(Resources.MainForm_MenuServerInfo, () => ShowWindow(new GetServerInfoPopup())),
-        _collectLogsItem,
+        Item(Resources.MainForm_MenuCollectLogs, () => ShowWindow(new LogGetterWPFWindow())),
         new ToolStripSeparator(),
         Item(Resources.MainForm_MenuSettings, () => new EditSettingsDialog().ShowDialog())));
       menu.Items.Add(Menu(Resources.MainForm_MenuHelp, Item(Resources.MainForm_MenuHelp, () => HelpFunctions.OpenHelp(), Keys.F1)));
@@ -73,8 +70,6 @@ namespace velridex.Forms
 
       _document.Changed += doc => doc.IsSaved = false;
       Program.ProgramManager.OnScriptDocumentSaved += ScriptDocumentSaved;
-      GuiSettings.SettingsChanged += args => UpdateLogCollectionItem();
-      UpdateLogCollectionItem();
     }
 
     private SelectActionsWPFUserControl SelectActions => (SelectActionsWPFUserControl)((ElementHost)_selectActionsHost).Child;
@@ -189,11 +184,6 @@ namespace velridex.Forms
       document.IsSaved = true;
       // Items in the run list that point at the saved file show its new settings.
       RunScripts.UpdateRunScenarioVisualItems();
-    }
-
-    private void UpdateLogCollectionItem()
-    {
-      _collectLogsItem.Enabled = GuiSettings.GetSettingsValueAsBool(GuiSettings.ENABLELOGCOLLECTION) ?? true;
     }
 
     protected override void OnClosing(CancelEventArgs e)
