@@ -94,11 +94,13 @@ namespace tests
                 Assert.IsType<CommentAction>(reloaded.Scenario[4]);
                 Assert.Equal("Sweden", reloaded.Scenario[2].Properties["value"]);
 
-                // The generator, from the folder velridex starts it in.
+                // The generator, started as velridex starts it: from its folder, writing into the
+                // ScriptExecutor\DestJMXs folder that the build lays out beside the exe folder.
                 var generator = Path.GetFullPath(Path.Combine(TestsDir, "..", "..", "..", "..", "004_velridex", "bin",
                     new DirectoryInfo(TestsDir).Parent.Name, "net48", "Generator"));
-                var jmx = Path.Combine(dir, "Sales.jmx");
-                var info = new ProcessStartInfo("mono", $"jmeterpp4qv.exe --input=\"{file}\" --output=\"{jmx}\" --remove")
+                var jmx = Path.Combine(generator, "..", "..", "ScriptExecutor", "DestJMXs", "Sales.jmx");
+                File.Delete(jmx);
+                var info = new ProcessStartInfo("mono", $"jmeterpp4qv.exe --input=\"{file}\" --output=\"..\\..\\ScriptExecutor\\DestJMXs\\Sales.jmx\" --remove")
                 {
                     WorkingDirectory = generator, UseShellExecute = false, RedirectStandardOutput = true
                 };
@@ -115,6 +117,9 @@ namespace tests
                 Assert.NotNull(plan.SelectSingleNode("//CSVDataSet[@testname='ReducedDocs from file']"));
                 Assert.NotNull(plan.SelectSingleNode("//LoopController[@testname='TESTLOOP']"));
                 Assert.NotNull(plan.SelectSingleNode("//*[starts-with(@testname, 'Chart [CH01]')]"));
+                // Relative to ScriptExecutor, JMeter's working folder: where the log collection looks.
+                Assert.StartsWith("../Analyzer/JMeterExecutions/", plan.SelectSingleNode("//elementProp[@name='LOGFILE']/stringProp[@name='Argument.value']").InnerText);
+                File.Delete(jmx);
             }
             finally
             {
@@ -149,6 +154,12 @@ namespace tests
             var reloaded = new ScriptDocument();
             Assert.True(reloaded.LoadFromXML(xml, null));
             Assert.True(reloaded.Variables.UseBasicAuthentication);
+            // The properties tab selects Header before it shows the loaded flag as Anonymous.
+            reloaded.Variables.Authentication = ScriptVariables.AuthenticationType.Header;
+            Assert.True(reloaded.Variables.UseBasicAuthentication);
+            xml = new XmlDocument();
+            reloaded.ToXML(xml);
+            Assert.Equal("FALSE", xml.SelectSingleNode("//set[@name='BASICAUTHENTICATION']/@usebasicauth").Value);
         }
 
         [Fact]

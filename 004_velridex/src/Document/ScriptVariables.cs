@@ -32,15 +32,10 @@ namespace velridex.Document {
         public AuthenticationType Authentication { get { return _authentication; } set { Set(ref _authentication, value); } }
 
         /// <summary>
-        /// Basic authentication is the Anonymous authentication type.
+        /// The usebasicauth flag as loaded, which the properties tab shows as the Anonymous option;
+        /// the saved flag follows Authentication (basic authentication is Anonymous).
         /// </summary>
-        public bool UseBasicAuthentication {
-            get { return Authentication == AuthenticationType.Anonymous; }
-            set {
-                if (value) Authentication = AuthenticationType.Anonymous;
-                else if (Authentication == AuthenticationType.Anonymous) Authentication = AuthenticationType.Header;
-            }
-        }
+        public bool UseBasicAuthentication { get; private set; }
 
         private void Set<T>(ref T field, T value) {
             field = value;
@@ -73,7 +68,7 @@ namespace velridex.Document {
             var element = xmlDoc.CreateElement("variables");
             var header = Authentication == AuthenticationType.Header || Authentication == AuthenticationType.NTLM;
             AddSet(element, "HEADERFILE", header ? HeaderFile : "").AddAttributeWithValue("headers", header ? Headers ?? "" : "");
-            AddSet(element, "BASICAUTHENTICATION", BasicAuthenticationFile).AddAttributeWithValue("usebasicauth", Flag(UseBasicAuthentication));
+            AddSet(element, "BASICAUTHENTICATION", BasicAuthenticationFile).AddAttributeWithValue("usebasicauth", Flag(Authentication == AuthenticationType.Anonymous));
             AddSet(element, "USESECTIONACCESS", SectionAccessFile).AddAttributeWithValue("sectionaccess", Flag(UseSectionAccess));
             AddSet(element, "USEREDUCEDDOCS", ReducedDocumentListFile).AddAttributeWithValue("usereduced", Flag(UseReducedDocumentList));
             AddSet(element, "DOSAVEBINARYFILES", "").AddAttributeWithValue("dosavebinaries", Flag(DoSaveBinaryFiles));
@@ -99,7 +94,8 @@ namespace velridex.Document {
                             break;
                         case "BASICAUTHENTICATION":
                             _basicAuthenticationFile = value;
-                            _authentication = IsTrue(set, "usebasicauth") ? AuthenticationType.Anonymous : AuthenticationType.Header;
+                            UseBasicAuthentication = IsTrue(set, "usebasicauth");
+                            _authentication = UseBasicAuthentication ? AuthenticationType.Anonymous : AuthenticationType.Header;
                             break;
                         case "USESECTIONACCESS":
                             _sectionAccessFile = value;

@@ -19,7 +19,16 @@ namespace velridex.Actions.Views
             // The nested manager loads the children from a document of their own.
             var children = new ScriptDocument();
             children.Scenario.AddRange(Action.Children.Where(child => child != null));
+            // The row still holds its previous action while this view is built: the steps that
+            // the nested manager writes into it (e.g. the default timer) belong to the loop.
+            var previous = GetParentControl()?.ScenarioAction;
+            var previousChildren = previous?.Children.ToList();
             Manager = new ActionControlManager(document, true, children, GetParentControl()?.Sheet, GetParentManager(), GetParentControl());
+            if (previous != null && previous != Action)
+            {
+                Action.Children = previous.Children.Where(child => child != null).ToList();
+                previous.Children = previousChildren;
+            }
             var container = new ActionControlViewManager(Manager).Container;
             ((FrameworkElement)container).Margin = new Thickness(24, 2, 0, 2);
             Children.Add(container);

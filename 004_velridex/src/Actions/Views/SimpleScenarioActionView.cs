@@ -82,10 +82,13 @@ namespace velridex.Actions.Views
             if (!forceRefresh && Equals(_sheet, root))
                 return;
             _sheet = root;
+            // The chosen values are taken before any is restored: restoring the object id makes
+            // the later components follow the object (e.g. its rows reset to 1).
+            var values = _components.ToDictionary(c => c, c => c.Value);
             foreach (var component in _components)
             {
                 // The chosen value survives the new item list, e.g. an object id not on the sheet.
-                var value = component.Value;
+                var value = values[component];
                 component.ClearItems();
                 if (root != null)
                 {
@@ -96,7 +99,7 @@ namespace velridex.Actions.Views
                     component.AddItems(root.Children.Where(item => item != null && item.Type != null &&
                         (allowed == null || allowed.Contains(item.Type.ToLowerInvariant()))).ToList());
                 }
-                if (!string.IsNullOrEmpty(value) && string.IsNullOrEmpty(component.Value))
+                if (!string.IsNullOrEmpty(value) && component.Value != value)
                     component.Value = value;
             }
         }
