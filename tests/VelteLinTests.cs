@@ -1,4 +1,7 @@
+using System;
 using System.IO;
+using System.Threading;
+using System.Windows.Forms;
 using velridex.VelteLin;
 using Xunit;
 
@@ -34,6 +37,33 @@ namespace tests
             Assert.False(GuiSettings.ValidateSpecificSetting(GuiSettings.HEAPSIZE, "1g", out error));
             Assert.Equal("Invalid heapsize. Please enter a correct heap size.", error);
             Assert.True(GuiSettings.ValidateSpecificSetting(GuiSettings.HEAPSIZE, "1024", out error));
+        }
+
+        [Fact]
+        public void CopyingItemsEndsEachWithANewlineAndNoItemsLeavesTheClipboardEmpty()
+        {
+            var copied = new string[2];
+            Exception error = null;
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    ClipboardMethods.CopySelectedItemstoClipBoard(new object[] { "a", 1 });
+                    copied[0] = Clipboard.GetText();
+                    ClipboardMethods.CopySelectedItemstoClipBoard(new object[0]);
+                    copied[1] = Clipboard.GetText();
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            Assert.Null(error);
+            Assert.Equal("a" + Environment.NewLine + "1" + Environment.NewLine, copied[0]);
+            Assert.Equal("", copied[1]);
         }
     }
 }

@@ -29,10 +29,11 @@ namespace velridex.VelteLin
 
             RegistryKey regRoot = Registry.ClassesRoot;
 
+            RegistryKey regApp = null;
             string registeredApp;
             try
             {
-                RegistryKey regApp = regRoot.OpenSubKey(fileExtension);
+                regApp = regRoot.OpenSubKey(fileExtension);
 
                 if (regApp == null)
                 {
@@ -42,22 +43,24 @@ namespace velridex.VelteLin
                 }
 
                 // A key with no default value makes GetValue return null, and ToString then
-                // throws; the catch below turns that into a false result.
+                // throws; the catch below closes the key and turns that into a false result.
                 registeredApp = regApp.GetValue(null).ToString();
 
                 regApp.Close();
             }
             catch (Exception ex)
             {
+                regApp?.Close();
                 errorMsg = "Getting default program failed: " + Environment.NewLine + "Exception: " + ex.Message;
                 Logger.Log(ex, "GetRegisteredApplicationClass::GetRegisteredApplication");
                 return false;
             }
 
+            RegistryKey regvalsubKey = null;
             try
             {
                 // The ProgID read above names the key that holds the open command.
-                RegistryKey regvalsubKey = regRoot.OpenSubKey(registeredApp + "\\shell\\open\\command");
+                regvalsubKey = regRoot.OpenSubKey(registeredApp + "\\shell\\open\\command");
                 if (regvalsubKey == null)
                 {
                     errorMsg = "No open cmd for extension: " + fileExtension;
@@ -73,6 +76,7 @@ namespace velridex.VelteLin
             }
             catch (Exception ex)
             {
+                regvalsubKey?.Close();
                 errorMsg = "Getting default program failed: " + Environment.NewLine + "Exception: " + ex.Message;
 
                 Logger.Log(ex, "GetRegisteredApplicationClass::GetRegisteredApplication");
