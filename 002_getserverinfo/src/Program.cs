@@ -59,6 +59,7 @@ namespace getserverinfo
                     // A newline is added only between entries, so the first message has no leading
                     // blank line.
                     getServerInfoErrorMsg += $"{(string.IsNullOrWhiteSpace(getServerInfoErrorMsg) ? string.Empty : Environment.NewLine)}GetServerInfo Failed for server: {srv}";
+                    return;
                 }
 
                 // Every server is written to the same path. Without -o the default name is
