@@ -94,9 +94,9 @@ namespace analyzeregression
       for (int arg = 0; arg < cnt; arg++)
       {
         string currArg = args[arg];
-        // An empty argument string would throw here, because the first character is read without a
-        // length check.
-        if (currArg[0].Equals('-') || currArg[0].Equals('/'))
+        // An empty argument goes to the switch, where it is reported as unsupported with the help
+        // text.
+        if (currArg.Length == 0 || currArg[0].Equals('-') || currArg[0].Equals('/'))
         {
           string curr = currArg.ToLowerInvariant();
           switch (curr)
