@@ -31,9 +31,9 @@ namespace velridex.DravaLix {
 		}
 
 		public string GetAppSettingsFolder(string hostName){
-			// An empty name or the local machine name reads the local common application data
-			// folder instead of the remote registry.
-			if (hostName.Equals(string.Empty) || hostName.Equals(Environment.MachineName)) {
+			// An empty name or the local machine name, in any letter case, reads the local common
+			// application data folder instead of the remote registry.
+			if (hostName.Equals(string.Empty) || hostName.Equals(Environment.MachineName, StringComparison.OrdinalIgnoreCase)) {
 				return $"{Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)}\\GarvovexTech";
 			}
 			string appDataFolder = GetCommonAppDataOnRemote(hostName);

@@ -89,7 +89,8 @@ namespace velridex.DravaLix {
 		public static string CreateUniqueFolderName() {
 			// Month, day and time parts are zero-padded, e.g. "jdoe-2024-03-07_090504"; names are
 			// unique only to the second per user.
-			return $@"{Environment.UserName}-{DateTime.Now.Year}-{DateTime.Now.Month.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0')}-{DateTime.Now.Day.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0')}_{DateTime.Now.Hour.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0')}{DateTime.Now.Minute.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0')}{DateTime.Now.Second.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0')}";
+			DateTime now = DateTime.Now;
+			return $@"{Environment.UserName}-{now.Year}-{now.Month.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0')}-{now.Day.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0')}_{now.Hour.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0')}{now.Minute.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0')}{now.Second.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0')}";
 		}
 	}
 }

@@ -53,7 +53,7 @@ namespace velridex.DravaLix {
 		/// ("\\host\C$\x"); paths of this machine and share paths stay as they are.
 		/// </summary>
 		internal static string ToHostPath(string host, string path) {
-			if (host.Equals(string.Empty) || host.Equals(Environment.MachineName) || path.Length < 3 || path[1] != ':' || path[2] != '\\') {
+			if (host.Equals(string.Empty) || host.Equals(Environment.MachineName, StringComparison.OrdinalIgnoreCase) || path.Length < 3 || path[1] != ':' || path[2] != '\\') {
 				return path;
 			}
 			return $@"\\{host}\{path[0]}${path.Substring(2)}";

@@ -10,7 +10,8 @@ namespace PlaLibrary
 
     /// <summary>
     /// Declares only the two read members this tool uses. The GUID and DispIds must match the COM
-    /// interface or the calls bind to the wrong members.
+    /// interface or the calls bind to the wrong members; the gap keeps the thirteen vtable slots
+    /// before Name (DataCollectors to LatestOutputLocation) in place.
     /// </summary>
     [ComImport]
 
@@ -23,6 +24,8 @@ namespace PlaLibrary
     public interface IDataCollectorSet
 
     {
+
+        void _VtblGap1_13();
 
         /// <summary>
         /// DispId 0 makes name the default member, matching DefaultMember above.

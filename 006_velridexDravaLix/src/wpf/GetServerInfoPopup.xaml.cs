@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
@@ -14,15 +15,22 @@ namespace velridex.DravaLix.wpf
 {
     public partial class GetServerInfoPopup : Window
     {
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         /// <summary>
         /// Sets the window icon from the embedded bitmap before the XAML is loaded.
         /// </summary>
         public GetServerInfoPopup()
         {
 #pragma warning disable CS0618 // Type or member is obsolete
-            // The HBITMAP from GetHbitmap is a GDI handle that is not released here.
-            var iconHandle = Properties.Resources.serverinfo32px.GetHbitmap();
+            // The HBITMAP from GetHbitmap is a GDI handle; it and the resource bitmap are released
+            // once the icon has copied the pixels.
+            var bitmap = Properties.Resources.serverinfo32px;
+            var iconHandle = bitmap.GetHbitmap();
             Icon = Imaging.CreateBitmapSourceFromHBitmap(iconHandle, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            DeleteObject(iconHandle);
+            bitmap.Dispose();
 #pragma warning restore CS0618 // Type or member is obsolete
             InitializeComponent();
         }

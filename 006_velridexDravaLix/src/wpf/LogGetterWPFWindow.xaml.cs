@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -44,6 +45,9 @@ namespace velridex.DravaLix.wpf
     }
 
     private readonly DirectoryPathProvider _directoryPathProvider;
+
+    [DllImport("gdi32.dll")]
+    private static extern bool DeleteObject(IntPtr hObject);
     
     /// <summary>
     /// Default constructor
@@ -63,14 +67,17 @@ namespace velridex.DravaLix.wpf
     /// </summary>
     public LogGetterWPFWindow(Collection<string> servers, Collection<FileInfo> jMeterLogFiles, DateTime start, DateTime end)
     {
-      // The icon must be built before InitializeComponent. The bitmap handle from GetHbitmap is
-      // not released in this method.
-      var hBitmap = Properties.Resources.collectlogs32px.GetHbitmap();
+      // The icon must be built before InitializeComponent. The bitmap handle from GetHbitmap and
+      // the resource bitmap are released once the icon has copied the pixels.
+      var bitmap = Properties.Resources.collectlogs32px;
+      var hBitmap = bitmap.GetHbitmap();
       Icon = Imaging.CreateBitmapSourceFromHBitmap(
         hBitmap,
         IntPtr.Zero,
         Int32Rect.Empty,
         BitmapSizeOptions.FromEmptyOptions());
+      DeleteObject(hBitmap);
+      bitmap.Dispose();
       
       InitializeComponent();
 
@@ -289,9 +296,9 @@ namespace velridex.DravaLix.wpf
       // The name is made from the user name and the current local time down to the second, with
       // fields padded to two digits. For example, user "bob" at 09:05:07 on 3 Feb 2024 gives
       // "bob-2024-02-03_090507" under Analyzer beside the startup folder's parent. Two calls
-      // within the same second give the same name. DateTime.Now is read several times here, so a
-      // second boundary passed between reads can mix fields.
-      return startupPath.FullName + @"\Analyzer\" + Environment.UserName + "-" + DateTime.Now.Year + "-" + DateTime.Now.Month.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0') + "-" + DateTime.Now.Day.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0') + "_" + DateTime.Now.Hour.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0') + DateTime.Now.Minute.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0') + DateTime.Now.Second.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0');
+      // within the same second give the same name.
+      var now = DateTime.Now;
+      return startupPath.FullName + @"\Analyzer\" + Environment.UserName + "-" + now.Year + "-" + now.Month.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0') + "-" + now.Day.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0') + "_" + now.Hour.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0') + now.Minute.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0') + now.Second.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0');
     }
 
     /// <summary>
@@ -769,7 +776,7 @@ namespace velridex.DravaLix.wpf
         if (cbGetServerInfo.IsChecked.Value)
         {
           _logGetter.Status("Creating output folder if not existing...");
-          Directory.CreateDirectory(OutputPath);
+          Directory.CreateDirectory(_logGetter.OutputFolder);
 
           _logGetter.Status("Getting Server info...");
           foreach (var qvs in _qvsServerCollection)
@@ -779,7 +786,7 @@ namespace velridex.DravaLix.wpf
             {
               var si = new ServerInfo(qvs.Id);
               _logGetter.Status("Saving " + qvs.Id + " server info to ServerInfo.xml...");
-              si.WriteToXML(OutputPath + @"\ServerInfo.xml");
+              si.WriteToXML(_logGetter.OutputFolder + @"\ServerInfo.xml");
             }
             catch (AggregateException ex)
             {
@@ -792,7 +799,7 @@ namespace velridex.DravaLix.wpf
           try
           {
             var si = new ServerInfo("localhost");
-            si.WriteToXML(OutputPath + @"\ServerInfo.xml");
+            si.WriteToXML(_logGetter.OutputFolder + @"\ServerInfo.xml");
           }
           catch (AggregateException ex)
           {
