@@ -7,7 +7,8 @@ namespace tests
 {
     /// <summary>
     /// Each export format's parser, chosen by the factory from the marker files, finds a chart
-    /// whose dimension is marked as a cyclic group through PseudoDef/PseudoType.
+    /// whose dimension is marked as a cyclic group through PseudoDef/PseudoType; the V11SR1 parser
+    /// leaves no object file open.
     /// </summary>
     public class ParserTests
     {
@@ -50,6 +51,8 @@ namespace tests
             Assert.Equal("GarvovexViewDocumentXmlParser" + (format == "TopLayout" ? "" : format), parser.GetType().Name);
             var cyclic = parser.QvDocument.Sheets.Single().Children.Where(c => c.Type.EndsWith("CyclicObject")).ToList();
             Assert.Equal("CH01", cyclic.Single().ObjectId);
+            if (format == "V11SR1")
+                using (File.Open(Path.Combine(dir, "CH01.xml"), FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
         }
     }
 }

@@ -7,6 +7,7 @@ using System.Xml;
 using velridex;
 using velridex.Actions.Configuration;
 using velridex.Document;
+using velridex.Document.impl;
 using velridex.VelteLin;
 using Xunit;
 
@@ -14,7 +15,8 @@ namespace tests
 {
     /// <summary>
     /// Script documents of the velridex program, built from its GuiGenerator data files (no WPF
-    /// type is touched), and the generator run on a saved document as velridex lays it out.
+    /// type is touched), the generator run on a saved document as velridex lays it out, and the
+    /// layout document's change event.
     /// </summary>
     public class VelridexTests
     {
@@ -125,6 +127,16 @@ namespace tests
             {
                 Directory.Delete(dir, true);
             }
+        }
+
+        [Fact]
+        public void SheetAddedToNewLayoutDocumentRaisesChanged()
+        {
+            var layout = new QvDocument();
+            var changes = 0;
+            layout.OnChanged += d => changes++;
+            layout.Sheets.Add(new QvSheet("SH01"));
+            Assert.Equal(1, changes);
         }
 
         [Fact]

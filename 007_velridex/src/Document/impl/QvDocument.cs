@@ -18,7 +18,7 @@ namespace velridex.Document.impl {
     public const string PARSER_XML = "qv.Parser.Xml.GarvovexViewDocumentXmlParser";
     public const string DEFAULT_PARSER = "qv.Parser.Xml.GarvovexViewDocumentXmlParser";
     public QvDocument() {
-
+      _sheets.CollectionChanged += Sheets_CollectionChanged;
     }
     public QvDocument(IEnumerable<IQvSheet> sheets, IQvSheet defaultSheet) {
       _sheets = new ObservableCollection<IQvSheet>(sheets);

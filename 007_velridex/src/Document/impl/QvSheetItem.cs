@@ -22,7 +22,7 @@ namespace velridex.Document.impl {
     /// their other fields hold.
     /// </summary>
     public override bool Equals(object obj) {
-      return obj != null && GetHashCode() == obj.GetHashCode();
+      return obj != null && ToString() == obj.ToString();
     }
     public override int GetHashCode() {
       return this.ToString().GetHashCode();

@@ -53,9 +53,9 @@ namespace velridex.Document.impl
 
         public override bool Equals(Object obj)
         {
-            // Equality compares hash codes of "Name (ObjectId)". Two sheets with the same name and
-            // id are equal, and a hash collision can also make unequal sheets compare equal.
-            return obj != null && GetHashCode() == obj.GetHashCode();
+            // Equality compares the "Name (ObjectId)" texts, so two sheets with the same name and
+            // id are equal.
+            return obj != null && ToString() == obj.ToString();
         }
 
         public override int GetHashCode()

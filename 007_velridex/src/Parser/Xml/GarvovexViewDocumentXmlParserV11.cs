@@ -99,7 +99,7 @@ namespace velridex.Parser.Xml
             if (fileInfo == null) return null;
             try
             {
-                xDoc.Load(fileInfo.OpenRead());
+                using (var stream = fileInfo.OpenRead()) xDoc.Load(stream);
             }
             catch
             {

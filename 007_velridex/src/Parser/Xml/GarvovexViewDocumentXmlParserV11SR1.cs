@@ -117,7 +117,7 @@ namespace velridex.Parser.Xml
             if (objFileInfo == null) return null;
             try
             {
-                objXDoc.Load(objFileInfo.OpenRead());
+                using (var stream = objFileInfo.OpenRead()) objXDoc.Load(stream);
             }
             catch
             {
