@@ -80,6 +80,20 @@ namespace tests
         }
 
         [Fact]
+        public void AnalyzeRegressionReadsFileWithoutWhitespace()
+        {
+            // No whitespace between the requested objects: each one follows the previous directly.
+            foreach (var (name, text) in new[] { ("r1.xml", "a"), ("r2.xml", "b") })
+                File.WriteAllText(Path.Combine(_dir, name), "<testresult testname=\"T\"><requestedobject action=\"Open Document\" id=\"d.qvw\">" + Ret("D", "Text", "") +
+                    "</requestedobject><requestedobject action=\"Select\" id=\"LB01\">" + Ret("LB01", "Text", "<value name=\"v\">" + text + "</value>") + "</requestedobject></testresult>");
+
+            var (code, output) = Run(_dir, "r1.xml", "r2.xml", "-o", "out.xml");
+
+            Assert.Equal(0, code);
+            Assert.Contains("Result - Total Returned objects <2> Total Diffs <1>", output);
+        }
+
+        [Fact]
         public void MissingSecondFilePrintsHelpAndFails()
         {
             WriteResult("r1.xml", "11", "");

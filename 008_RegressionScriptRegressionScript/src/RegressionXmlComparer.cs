@@ -186,9 +186,10 @@ namespace RegressionScript.RegressionScript
                                 return false;
                             }
 
-                            // read until we've got a requestedobjects node
-                            while (xmlReader1.Read() && xmlReader1.NodeType != XmlNodeType.Element && !xmlReader1.Name.Equals("requestedobject")) ;
-                            while (xmlReader2.Read() && xmlReader2.NodeType != XmlNodeType.Element && !xmlReader2.Name.Equals("requestedobject")) ;
+                            // read until we've got a requestedobjects node; ReadFrom may already have left the
+                            // reader on the next one
+                            while ((xmlReader1.NodeType != XmlNodeType.Element || !xmlReader1.Name.Equals("requestedobject")) && xmlReader1.Read()) ;
+                            while ((xmlReader2.NodeType != XmlNodeType.Element || !xmlReader2.Name.Equals("requestedobject")) && xmlReader2.Read()) ;
 
                             // Both files must run out on the same pass. If only one ends, the
                             // files hold different numbers of requested objects and the compare
