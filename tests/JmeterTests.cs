@@ -55,15 +55,26 @@ namespace tests
         /// <summary>Returns the written plan, or null when the tool wrote none.</summary>
         private static XmlDocument Generate(string project, out string printed, params string[] options)
         {
+            return Generate(project, "plan.xml", true, out printed, options);
+        }
+
+        /// <summary>
+        /// Writes the project as <paramref name="inputName"/> and reads plan.jmx beside it, named by
+        /// --output or else by the tool; returns null when that is missing or the project changed.
+        /// </summary>
+        private static XmlDocument Generate(string project, string inputName, bool outputOption, out string printed,
+            params string[] options)
+        {
             var dir = Path.Combine(Path.GetTempPath(), "jmeterpp4qv-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            var input = Path.Combine(dir, "plan.xml");
+            var input = Path.Combine(dir, inputName);
             var output = Path.Combine(dir, "plan.jmx");
             File.WriteAllText(input, project);
             try
             {
                 var info = new ProcessStartInfo("mono",
-                    $"jmeterpp4qv.exe --input=\"{input}\" --output=\"{output}\" " + string.Join(" ", options))
+                    $"jmeterpp4qv.exe --input=\"{input}\" " + (outputOption ? $"--output=\"{output}\" " : "") +
+                    string.Join(" ", options))
                 {
                     WorkingDirectory = ExeDir,
                     UseShellExecute = false,
@@ -72,10 +83,13 @@ namespace tests
                 };
                 using (var process = Process.Start(info))
                 {
-                    printed = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-                    process.WaitForExit();
+                    var stdout = process.StandardOutput.ReadToEndAsync();
+                    var stderr = process.StandardError.ReadToEndAsync();
+                    // A run that hangs is stopped and counts as one that wrote nothing.
+                    if (!process.WaitForExit(60000)) process.Kill();
+                    printed = stdout.Result + stderr.Result;
                 }
-                if (!File.Exists(output)) return null;
+                if (!File.Exists(output) || File.ReadAllText(input) != project) return null;
                 var doc = new XmlDocument();
                 doc.Load(output);
                 return doc;
@@ -249,6 +263,53 @@ namespace tests
             Assert.Equal("True", csv.Attributes["enabled"].Value);
             Assert.Equal("${__P(wdir,)}\\..\\SupportFiles\\terms.csv", Prop(csv, "filename"));
             Assert.Equal("from file: true", Prop(csv, "TestPlan.comments"));
+        }
+
+        [Fact]
+        public void WithoutOutputOptionThePlanGoesBesideTheProjectWhateverTheExtensionCase()
+        {
+            var doc = Generate(Project("<generic action=\"Open Document\" />"), "plan.XML", false, out var printed);
+
+            Assert.NotNull(doc);
+            Assert.Contains("Open Document #1", Names(Target(doc)));
+        }
+
+        [Fact]
+        public void TimerWithoutANumberForMaxKeepsItselfAndTheActionsAfterIt()
+        {
+            const string scenario = @"
+<generic action=""Open Document"" />
+<generic action=""Timer Delay - UniformTimer"" min=""3"" max="""" />
+<generic action=""Change Sheet"" objectid=""SH01"" />";
+            var doc = Generate(Project(scenario), out var printed, "--remove");
+
+            Assert.DoesNotContain("ERROR", printed);
+            Assert.Equal(new[] { "Open Document #1", "Timer Delay - UniformTimer [3000] #2", "Change Sheet [SH01] #3" },
+                Names(Target(doc)));
+        }
+
+        [Fact]
+        public void RemoveLeavesADisabledElementWithoutItsTreeAndRemovesTheOthers()
+        {
+            // The template's 'Rand from file' data set lacks the hashTree that follows each element.
+            var template = Path.Combine(Path.GetTempPath(), "jmeterpp4qv-" + Guid.NewGuid().ToString("N") + ".jmx");
+            var doc = new XmlDocument();
+            doc.Load(Path.Combine(ExeDir, "Generic-QV12.jmx"));
+            var rand = doc.SelectSingleNode("//CSVDataSet[@testname='Rand from file']");
+            rand.ParentNode.RemoveChild(TreeOf(rand));
+            doc.Save(template);
+            try
+            {
+                doc = Generate(Project(Scenario), out var printed, "--remove", "--silent", "--template=\"" + template + "\"");
+            }
+            finally
+            {
+                File.Delete(template);
+            }
+
+            Assert.NotNull(doc);
+            Assert.Equal(new[] { "Rand from file", "View Results Tree" },
+                doc.SelectNodes("//*[@enabled='false']").Cast<XmlNode>().Select(n => n.Attributes["testname"].Value));
         }
 
         [Fact]

@@ -68,7 +68,7 @@ namespace jmeterpp4qv
                     }
 
                     if ( string.IsNullOrEmpty(Parameters.OutputFile) )
-                        Parameters.OutputFile = Parameters.InputFile.Replace(".xml" , ".jmx");
+                        Parameters.OutputFile = Path.ChangeExtension(Parameters.InputFile , ".jmx");
                     #endregion
                 }
                 catch ( Exception e )
@@ -901,11 +901,12 @@ namespace jmeterpp4qv
                                     ? node.Attributes["average"].Value
                                     : node.Attributes["delay"] != null ? node.Attributes["delay"].Value : "");
 
+                        int max , timer;
                         action.Deviation = node.Attributes["deviation"] != null
                             ? node.Attributes["deviation"].Value
-                            : node.Attributes["max"] != null
-                                ? (Convert.ToInt32(node.Attributes["max"].Value) -
-                                   Convert.ToInt32(action.Timer) / 1000).ToString(CultureInfo.InvariantCulture)
+                            : node.Attributes["max"] != null && int.TryParse(node.Attributes["max"].Value , out max) &&
+                              int.TryParse(action.Timer , out timer)
+                                ? (max - timer / 1000).ToString(CultureInfo.InvariantCulture)
                                 : "";
 
                         // LABEL
@@ -1767,6 +1768,7 @@ namespace jmeterpp4qv
             try
             {
                 IEnumerable<string> keepNodesList = new[] { "View Results Tree" };
+                var notRemovedNodes = new List<XmlNode>();
 
                 // Each pass re-queries the document and removes one disabled element with its
                 // paired hashTree. The loop ends when the query finds nothing, so the element list
@@ -1793,7 +1795,7 @@ namespace jmeterpp4qv
                                         where
                                             c.c.enabled != null &&
                                             c.c.enabled.Value.ToLowerInvariant().Equals("false") &&
-                                            !c.keepNode
+                                            !c.keepNode && !notRemovedNodes.Contains(c.c.xmlNode)
                                         select c.c.xmlNode).First();
                     }
                     catch
@@ -1818,10 +1820,10 @@ namespace jmeterpp4qv
                     }
                     else
                     {
-                        // When the next sibling is not a hashTree the element stays
-                        // enabled='false' and is found again on the next pass, so this branch
-                        // repeats for as long as that element remains.
+                        // When the next sibling is not a hashTree the element stays, and the
+                        // next passes skip it.
                         ConsoleOutput("ERROR: Node not removed" , true , false);
+                        notRemovedNodes.Add(disabledNode);
                     }
                 }
             }
