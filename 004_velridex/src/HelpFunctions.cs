@@ -25,7 +25,7 @@ namespace velridex
         if (files.Any(file => file.Extension.ToLower().Equals(".pdf")))
         {
           //using Acrobat Reader   http://helpx.adobe.com/acrobat/using/pdf-properties-navigation-preferences.html
-          Process acrobatPdfReader = new Process {StartInfo = {FileName = "AcroRd32.exe", WorkingDirectory = startUpPath}};
+          using Process acrobatPdfReader = new Process {StartInfo = {FileName = "AcroRd32.exe", WorkingDirectory = startUpPath}};
           FileInfo fileInfo = files.First(file => file.Extension.ToLower().Equals(".pdf"));
 
           // Build arguments to open the PDF to a specific page #, etc...

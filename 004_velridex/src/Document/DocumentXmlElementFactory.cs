@@ -35,8 +35,9 @@ namespace velridex.Document {
                 }
                 if(!node.HasChildNodes) return action;
                 foreach (var childNode in node.ChildNodes) {
-                    // Children that fail to build are added as null entries.
-                    if (action != null) action.Children.Add(CreateFromXml((XmlNode) childNode));
+                    // Children that fail to build are left out, as at the top level.
+                    var child = CreateFromXml((XmlNode) childNode);
+                    if (action != null && child != null) action.Children.Add(child);
                 }
             }
             catch (Exception e) {

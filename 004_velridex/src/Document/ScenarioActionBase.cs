@@ -69,8 +69,8 @@ namespace velridex.Document {
             foreach (var property in Properties.Where(prop => !string.IsNullOrEmpty(prop.Key))) {
                 var uiElementConfig = property;
                 // Throws when a property whose Output matches a required view element has an empty
-                // value. A null value throws NullReferenceException here instead.
-                if (Config.View.Elements.Where(uiElementConfig1 => uiElementConfig1.Output.Equals(uiElementConfig.Key)).Any(uiElementConfig1 => uiElementConfig1.Required && string.IsNullOrEmpty(uiElementConfig.Value.ToString()))) {
+                // or null value.
+                if (Config.View.Elements.Where(uiElementConfig1 => uiElementConfig1.Output.Equals(uiElementConfig.Key)).Any(uiElementConfig1 => uiElementConfig1.Required && string.IsNullOrEmpty(uiElementConfig.Value?.ToString()))) {
                     throw new ScriptDocumentException() {
                         Errors=new List<ScriptDocumentError>() {
                             new ScriptDocumentError() {

@@ -84,10 +84,9 @@ namespace velridex.Document {
 
                 
                 // When there is no settings node this gets null; the thread loader's
-                // SelectSingleNode then throws inside its own try, so it logs and returns false.
-                Thread.LoadFromXML(settingsRoot);
-
-                status = true;
+                // SelectSingleNode then throws inside its own try, so it logs and returns false,
+                // and so does this method.
+                status = Thread.LoadFromXML(settingsRoot);
             }
             catch (Exception e) {
                 Logger.Log(e, "");

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
@@ -61,10 +62,9 @@ namespace velridex.RunScenario
 
             _runScenarioList.ForEach(item => item.Clear());
 
-            // Passing true leaves the list null, after which every member that reads the list
-            // throws until a new RunScenario is created.
+            // Passing true also empties the list itself.
             if(clearScenario)
-                _runScenarioList = null;
+                _runScenarioList.Clear();
             
             return true;
         }
@@ -455,10 +455,14 @@ namespace velridex.RunScenario
         {
             var enableLogCollection = GuiSettings.GetSettingsValueAsBool("enableLogCollection") ?? true;
             bool enableLogCollectionPopup = GuiSettings.GetSettingsValueAsBool( "enableLogCollectionPopup" ) ?? false;
-            if ( !enableLogCollection || !enableLogCollectionPopup )
-                return;
-
             var runScenarioItem = sender as RunScenarioItem;
+            if ( !enableLogCollection || !enableLogCollectionPopup )
+            {
+                // disconnect, as below, so no subscription is left for a later run
+                if ( runScenarioItem != null ) runScenarioItem.ExecutionFinishedOk -= CheckCollectLogFilesSingle;
+                return;
+            }
+
             if ( runScenarioItem == null || runScenarioItem.IsRunning )
             {
                 return;
@@ -553,8 +557,13 @@ namespace velridex.RunScenario
                                                         .Select( a => a.a.fi);
 
                 // With no prefix given, every log in the time window is returned; otherwise only
-                // files whose full path starts with the JMeterExecutions folder path are kept.
-                return String.IsNullOrWhiteSpace( jmeterLogPath ) ? jMeterLogFiles : jMeterLogFiles.Where( fi => fi.FullName.StartsWith( jmeterLogsPath ) );
+                // files whose full path starts with the given prefix are kept. JMeter runs in
+                // ScriptExecutor, so a relative prefix is taken from there, and each
+                // ${__P(name,default)} in it stands for its default, as velridex passes no such
+                // property.
+                var logPrefix = Path.GetFullPath( Path.Combine( garvovexViewEnterpricePath.FullName + "\\ScriptExecutor",
+                                                                Regex.Replace( jmeterLogPath, @"\$\{__P\([^,)]*,([^)]*)\)\}", "$1" ) ) );
+                return String.IsNullOrWhiteSpace( jmeterLogPath ) ? jMeterLogFiles : jMeterLogFiles.Where( fi => fi.FullName.StartsWith( logPrefix, StringComparison.OrdinalIgnoreCase ) );
             }
             catch(Exception error)
             {

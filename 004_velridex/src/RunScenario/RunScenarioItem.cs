@@ -140,7 +140,7 @@ namespace velridex.RunScenario
             FileInfo javaPathInfo;
             try
             {
-                Process javaWhere = new Process()
+                using Process javaWhere = new Process()
                 {
                     StartInfo =
                     {
@@ -182,7 +182,7 @@ namespace velridex.RunScenario
 
             try
             {
-                Process java = new Process
+                using Process java = new Process
                 {
                     StartInfo =
                     {
@@ -260,9 +260,10 @@ namespace velridex.RunScenario
                 Logger.Log("javaexecutionarguments: " + compProc.StartInfo.Arguments);
                 try
                 {
-                    // A GUI run has no output window. Its output is redirected but never read, and
-                    // only a non-zero exit code is reported, through ProcOnExited. Output is not
-                    // set, so IsRunning and AbortAction do not see this process.
+                    // A GUI run has no output window. Its output is redirected and read away unseen,
+                    // so the pipes never fill, and only a non-zero exit code is reported, through
+                    // ProcOnExited. Output is not set, so IsRunning and AbortAction do not see this
+                    // process.
                     if ((tabOutput == null) && openInGui)
                     {
                         compProc.StartInfo.UseShellExecute = false;
@@ -273,6 +274,8 @@ namespace velridex.RunScenario
                         compProc.EnableRaisingEvents = true;
                         compProc.Exited += ProcOnExited;
                         compProc.Start();
+                        compProc.BeginOutputReadLine();
+                        compProc.BeginErrorReadLine();
                     } else
                     {
                         if (tabOutput == null)
@@ -285,9 +288,11 @@ namespace velridex.RunScenario
                         {
                             // The item's events are forwarded only if they already have
                             // subscribers at this point. Handlers that subscribe later are not
-                            // reached for this run.
-                            if (ExecutionFinishedOk != null) tabOutput.ExecutionFinishedOk += delegate (object sender, ExecutionFinishedEventArgs args) { ExecutionFinishedOk(this, args); };
-                            if (ExecutionFinishedError != null) tabOutput.ExecutionFinishedError += delegate (object sender, ExecutionFinishedEventArgs args) { ExecutionFinishedError(this, args); };
+                            // reached for this run. A tab that runs again keeps one forwarder.
+                            tabOutput.ExecutionFinishedOk -= ForwardExecutionFinishedOk;
+                            tabOutput.ExecutionFinishedError -= ForwardExecutionFinishedError;
+                            if (ExecutionFinishedOk != null) tabOutput.ExecutionFinishedOk += ForwardExecutionFinishedOk;
+                            if (ExecutionFinishedError != null) tabOutput.ExecutionFinishedError += ForwardExecutionFinishedError;
 
                             tabOutput.Start(compProc, _summary);
                             Output = tabOutput;
@@ -310,6 +315,16 @@ namespace velridex.RunScenario
                 System.Windows.Forms.MessageBox.Show(Properties.Resources.Error_executing_script, Properties.Resources.Error);
                 Logger.Log(Properties.Resources.Error_executing_script);
             }
+        }
+
+        private void ForwardExecutionFinishedOk(object sender, ExecutionFinishedEventArgs args)
+        {
+            ExecutionFinishedOk?.Invoke(this, args);
+        }
+
+        private void ForwardExecutionFinishedError(object sender, ExecutionFinishedEventArgs args)
+        {
+            ExecutionFinishedError?.Invoke(this, args);
         }
 
         private static void ProcOnExited(object sender, EventArgs eventArgs)
@@ -366,6 +381,9 @@ namespace velridex.RunScenario
                 }
                 else
                 {
+                    // A signal left from an earlier wait, whose finish came after that loop had
+                    // already seen the process stop, is dropped first.
+                    _executionAutoResetEvent.Reset();
                     tabOutput.ExecutionFinishedOk += tabOutput_ExecutionFinished;
                     tabOutput.ExecutionFinishedError += tabOutput_ExecutionFinished;
                     // Waits for the running tab process to finish before starting the next plan,
@@ -385,9 +403,9 @@ namespace velridex.RunScenario
             else if(tabOutput!=null)
             {
                 tabOutput.AddLine(Properties.Resources.Error_generating_Jmeter_script_);
-                // This assumes a summary exists. When there is a tab, ExecuteAction has already
-                // created one.
-                _summary.summaryActionStatus.Text = Properties.Resources.Error_generating_Jmeter_script_;
+                // When there is a tab, ExecuteAction has already created the summary; this may run
+                // off the UI thread, so the update goes through the summary's dispatcher.
+                UpdateSummary(Properties.Resources.Error_generating_Jmeter_script_);
             }
         }
 
@@ -569,6 +587,7 @@ namespace velridex.RunScenario
 
                         if (finished && tabOutput != null && tabOutput.ProcessRunning)
                         {
+                            _executionAutoResetEvent.Reset();
                             tabOutput.ExecutionFinishedOk += tabOutput_ExecutionFinished;
                             tabOutput.ExecutionFinishedError += tabOutput_ExecutionFinished;
                             // This is the same wait as in ExecuteXMLScript. Here it is used before

@@ -52,10 +52,13 @@ namespace velridex.RunScenario
             if (Proc.Start())
             {
                 ProcessRunning = true;
-                // Redirected output is read asynchronously; without BeginOutputReadLine no lines
-                // are delivered and a chatty process can block on a full pipe.
-                Proc.BeginOutputReadLine();
+                // Redirected output and error are read asynchronously, with the handlers attached
+                // first so no early line is lost; without the reads no lines are delivered and a
+                // chatty process can block on a full pipe.
                 Proc.OutputDataReceived += Proc_OutputDataReceived;
+                Proc.ErrorDataReceived += Proc_OutputDataReceived;
+                Proc.BeginOutputReadLine();
+                Proc.BeginErrorReadLine();
                 if (_summary != null) SummaryOutput(velridex.Properties.Resources.Executing___);
             }
             else

@@ -67,7 +67,8 @@ namespace velridex.UserControls
                 ScriptDocument_Load(Document);
             }
 
-
+            // A composite load while the document is loading has already rehooked the handler.
+            _actionControls.CollectionChanged -= _actionControls_CollectionChanged;
             _actionControls.CollectionChanged += _actionControls_CollectionChanged;
         }
 

@@ -49,8 +49,9 @@ namespace velridex.UserControls
             foreach (var ctrl in _actionManager.ActionControls)
             {
                 _container.Children.Add(ctrl);
-                // Each refresh subscribes again, so a control kept across refreshes gets one more
-                // subscription each time; the handler does nothing.
+                // A control kept across refreshes keeps a single subscription; the handler does
+                // nothing.
+                ctrl.ActionSelectionChanged -= ctrl_ActionSelectionChanged;
                 ctrl.ActionSelectionChanged += ctrl_ActionSelectionChanged;
             }
         }

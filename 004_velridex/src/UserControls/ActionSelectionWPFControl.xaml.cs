@@ -61,6 +61,8 @@ namespace velridex.UserControls
 
         private bool ActionIsUnsupported { get; set; }
 
+        private Label _unsupportedLabel;
+
         private ActionControlManager ParentManager { get; set; }
 
         public IQvSheet Sheet
@@ -196,6 +198,9 @@ namespace velridex.UserControls
                         unlabel.Content += $" {val.Key}=\"{val.Value}\"";
                     }
                 }
+                // A rebuild replaces the label of the one before.
+                if (_unsupportedLabel != null) actionGrid.Children.Remove(_unsupportedLabel);
+                _unsupportedLabel = unlabel;
                 actionGrid.Children.Add(unlabel);
                 ActionIsUnsupported = true;
                 try

@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Forms.Integration;
 using System.Windows.Interop;
@@ -31,11 +32,15 @@ namespace velridex.UserControls
         private string _path2;
         private bool _doCompareBinaries;
 
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         public RegressionComparePopup()
         {
-            // set icon
+            // set icon; the bitmap handle is released once the icon has copied the pixels
             IntPtr hBitmap = Properties.Resources.compareRegression32px.GetHbitmap();
             Icon = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            DeleteObject(hBitmap);
 
             InitializeComponent();
 
@@ -268,6 +273,14 @@ namespace velridex.UserControls
             // touch controls directly.
             dataGridReturnObjectDetails.ItemsSource = _returnObjectDetailsCollection;
 
+            // An exception thrown by the comparer ends the work here; it is shown as a failed
+            // compare.
+            if (args.Error != null)
+            {
+                Logger.Log(args.Error, "RegressionComparePopup::BackgroundWorker_RunWorkerCompleted");
+                MessageOutput.OutputMessage(Properties.Resources.RegressionScriptCompare_failed_or_cancelled + " Error(s): " + args.Error.Message, MessageOutput.MsgType.Error);
+            }
+
             CompareButtonsEnabled(true);
 
             UnsetWorkInProgress();
@@ -444,9 +457,12 @@ namespace velridex.UserControls
                        " /vvPath1=" + path1.Replace(" ", "%20") +
                        " /vvPath2=" + path2.Replace(" ", "%20");
 
-            // Splits at the first space into program and argument string. The options appended
-            // above guarantee a second part exists.
-            var commandItems = command1.TrimStart().Split(new[] { ' ' }, 2);
+            // Splits at the first space into program and argument string, or after the closing
+            // quote of a quoted program path. The options appended above guarantee a second part
+            // exists.
+            var commandItems = command1.TrimStart().StartsWith("\"")
+                ? command1.TrimStart().Substring(1).Split(new[] { '"' }, 2)
+                : command1.TrimStart().Split(new[] { ' ' }, 2);
 
             var process = new Process
                           {

@@ -748,9 +748,9 @@ namespace velridex.UserControls
         private void ValidateAndSaveHeapSize()
         {
             int i;
-            // Typing already admits digits only. This parse still catches empty text and values
-            // above int.MaxValue, such as "99999999999". The text is stored as typed, not the
-            // parsed number.
+            // Typing already admits digits only, dropped text does not. This parse catches that,
+            // empty text and values above int.MaxValue, such as "99999999999". The text is stored
+            // as typed, not the parsed number.
             if (!int.TryParse(tbHeapSize.Text, out i))
             {
                 Logger.Log("Bad heapsize: " + tbHeapSize.Text);
@@ -833,10 +833,7 @@ namespace velridex.UserControls
             }
             else if (textBox.Name.Equals(tbHeapSize.Name))
             {
-                if (GuiSettings.SetSettingsValue("heapsize", tbHeapSize.Text, true, true))
-                {
-                    HeapSizeIsSaved = true;
-                }
+                ValidateAndSaveHeapSize();
             }
             else
             {
@@ -960,6 +957,11 @@ namespace velridex.UserControls
                         {
                             return;
                         }
+
+                        if (notsaved)
+                        {
+                            Program.ProgramManager.SaveScriptDocument(false);
+                        }
                     }
 
                     // Validate after confirmation, so the file is checked in the state it was
@@ -975,11 +977,6 @@ namespace velridex.UserControls
                     // a duplicate item.
                     if (verifysave)
                     {
-                        if (!Program.ProgramManager.ScriptDocument.IsSaved)
-                        {
-                            Program.ProgramManager.SaveScriptDocument(false);
-                        }
-
                         var item = new RunScenarioItem(RunScenarioItem.RunItemType.XmlScript, this, filepath);
                         _runScenario.AddScenarioItem(item);
 
@@ -1031,6 +1028,13 @@ namespace velridex.UserControls
             }
             else
             {
+                return;
+            }
+
+            // Like the other add paths, nothing is added to a running scenario.
+            if (_runScenario.IsRunning)
+            {
+                MessageOutput.OutputMessage(Properties.Resources.Process_still_running_, MessageOutput.MsgType.Error);
                 return;
             }
 

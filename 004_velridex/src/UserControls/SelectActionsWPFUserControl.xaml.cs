@@ -148,7 +148,7 @@ namespace velridex.UserControls
 				{
 					needsSave = false;
 				}
-				else if (_scm.ActionControls.Count == 2 && (_scm.ActionControls[1].ddlActions.SelectedItem.ToString().StartsWith("Timer Delay")))
+				else if (_scm.ActionControls.Count == 2 && (_scm.ActionControls[1].ddlActions.SelectedItem?.ToString().StartsWith("Timer Delay") == true))
 				{
 					needsSave = false;
 				}

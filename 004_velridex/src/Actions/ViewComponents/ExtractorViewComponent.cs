@@ -62,8 +62,8 @@ namespace velridex.Actions.ViewComponents
 		}
 		void _valueControl_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
 		{
+			// UpdateAction raises ValueChanged.
 			UpdateAction(null, null);
-			OnValueChanged();
 
             if (e.AddedItems.Count > 0)
                 SetWarning((string)e.AddedItems[0]);

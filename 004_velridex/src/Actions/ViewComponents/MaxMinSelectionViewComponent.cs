@@ -53,7 +53,7 @@ namespace velridex.Actions.ViewComponents
 				{
 					for (int i = min; i <= max; i++)
 						_valueControl.Items.Add(i.ToString(CultureInfo.InvariantCulture));
-					if (!_valueControl.Items.Contains(selected))
+					if (selected != null && !_valueControl.Items.Contains(selected))
 						_valueControl.Items.Add(selected);
 
 					// With no prior selection the minimum becomes the value, and UpdateAction then
