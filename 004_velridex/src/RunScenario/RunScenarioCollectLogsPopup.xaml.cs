@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
 using velridex.VelteLin;
@@ -12,16 +11,13 @@ namespace velridex.RunScenario
     /// </summary>
     public partial class RunScenarioCollectLogsPopup : Window
     {
-        [DllImport("gdi32.dll")]
-        private static extern bool DeleteObject(IntPtr hObject);
-
         public RunScenarioCollectLogsPopup()
         {
             // Turns the resource bitmap into a WPF image source for the window icon; the bitmap
             // handle is released once the icon has copied the pixels.
             var intPtr = velridex.DravaLix.Properties.Resources.collectlogs32px.GetHbitmap();
             Icon = Imaging.CreateBitmapSourceFromHBitmap(intPtr, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-            DeleteObject(intPtr);
+            NativeMethods.DeleteObject(intPtr);
             InitializeComponent();
         }
 

@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Forms.Integration;
 using System.Windows.Interop;
@@ -32,15 +31,12 @@ namespace velridex.UserControls
         private string _path2;
         private bool _doCompareBinaries;
 
-        [DllImport("gdi32.dll")]
-        private static extern bool DeleteObject(IntPtr hObject);
-
         public RegressionComparePopup()
         {
             // set icon; the bitmap handle is released once the icon has copied the pixels
             IntPtr hBitmap = Properties.Resources.compareRegression32px.GetHbitmap();
             Icon = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-            DeleteObject(hBitmap);
+            NativeMethods.DeleteObject(hBitmap);
 
             InitializeComponent();
 
@@ -460,9 +456,10 @@ namespace velridex.UserControls
             // Splits at the first space into program and argument string, or after the closing
             // quote of a quoted program path. The options appended above guarantee a second part
             // exists.
-            var commandItems = command1.TrimStart().StartsWith("\"")
-                ? command1.TrimStart().Substring(1).Split(new[] { '"' }, 2)
-                : command1.TrimStart().Split(new[] { ' ' }, 2);
+            command1 = command1.TrimStart();
+            var commandItems = command1.StartsWith("\"")
+                ? command1.Substring(1).Split(new[] { '"' }, 2)
+                : command1.Split(new[] { ' ' }, 2);
 
             var process = new Process
                           {

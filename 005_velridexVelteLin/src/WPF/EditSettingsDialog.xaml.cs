@@ -1,4 +1,3 @@
-using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media.Imaging;
@@ -10,16 +9,13 @@ namespace velridex.VelteLin.WPF
     {
         private System.Windows.Data.XmlDataProvider settingsData => (System.Windows.Data.XmlDataProvider)Resources["settingsData"];
 
-        [DllImport("gdi32.dll")]
-        private static extern bool DeleteObject(System.IntPtr hObject);
-
         public EditSettingsDialog()
         {
             // GetHbitmap creates a GDI bitmap handle for the window icon; the icon keeps a copy, so
             // the handle is deleted once it is built.
             var bitmap = Properties.Resources.settings32px.GetHbitmap();
             Icon = Imaging.CreateBitmapSourceFromHBitmap(bitmap, System.IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-            DeleteObject(bitmap);
+            NativeMethods.DeleteObject(bitmap);
             InitializeComponent();
             //Data Binding to Settings xml file for winform.
             settingsData.Source = new System.Uri(GuiSettings.SettingsXML);

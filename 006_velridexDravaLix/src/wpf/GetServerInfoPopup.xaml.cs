@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
@@ -15,9 +14,6 @@ namespace velridex.DravaLix.wpf
 {
     public partial class GetServerInfoPopup : Window
     {
-        [DllImport("gdi32.dll")]
-        private static extern bool DeleteObject(IntPtr hObject);
-
         /// <summary>
         /// Sets the window icon from the embedded bitmap before the XAML is loaded.
         /// </summary>
@@ -29,7 +25,7 @@ namespace velridex.DravaLix.wpf
             var bitmap = Properties.Resources.serverinfo32px;
             var iconHandle = bitmap.GetHbitmap();
             Icon = Imaging.CreateBitmapSourceFromHBitmap(iconHandle, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-            DeleteObject(iconHandle);
+            NativeMethods.DeleteObject(iconHandle);
             bitmap.Dispose();
 #pragma warning restore CS0618 // Type or member is obsolete
             InitializeComponent();

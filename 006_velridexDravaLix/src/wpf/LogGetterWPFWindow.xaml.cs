@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -45,9 +44,6 @@ namespace velridex.DravaLix.wpf
     }
 
     private readonly DirectoryPathProvider _directoryPathProvider;
-
-    [DllImport("gdi32.dll")]
-    private static extern bool DeleteObject(IntPtr hObject);
     
     /// <summary>
     /// Default constructor
@@ -76,7 +72,7 @@ namespace velridex.DravaLix.wpf
         IntPtr.Zero,
         Int32Rect.Empty,
         BitmapSizeOptions.FromEmptyOptions());
-      DeleteObject(hBitmap);
+      NativeMethods.DeleteObject(hBitmap);
       bitmap.Dispose();
       
       InitializeComponent();
