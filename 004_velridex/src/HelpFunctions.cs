@@ -63,7 +63,7 @@ namespace velridex
               try
               {
                 //Have to use system default - will open file with what ever default program set for pdf files. Will not adhered to start page tho.
-                Process.Start(fileInfo.FullName);
+                Process.Start(fileInfo.FullName)?.Dispose();
               }
               catch (Exception ex)
               {
@@ -76,7 +76,7 @@ namespace velridex
         {
           try
           {
-            Process.Start(files[0].FullName);
+            Process.Start(files[0].FullName)?.Dispose();
           }
           catch (Exception ex)
           {
