@@ -289,12 +289,9 @@ namespace velridex.DravaLix.wpf
     {
       var startupPath = new DirectoryInfo(System.Windows.Forms.Application.StartupPath).Parent;
       if (startupPath == null) return "";
-      // The name is made from the user name and the current local time down to the second, with
-      // fields padded to two digits. For example, user "bob" at 09:05:07 on 3 Feb 2024 gives
-      // "bob-2024-02-03_090507" under Analyzer beside the startup folder's parent. Two calls
-      // within the same second give the same name.
-      var now = DateTime.Now;
-      return startupPath.FullName + @"\Analyzer\" + Environment.UserName + "-" + now.Year + "-" + now.Month.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0') + "-" + now.Day.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0') + "_" + now.Hour.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0') + now.Minute.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0') + now.Second.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0');
+      // The name is LogFileFolderStructure's unique folder name (user name and local time to the
+      // second, e.g. "bob-2024-02-03_090507") under Analyzer beside the startup folder's parent.
+      return startupPath.FullName + @"\Analyzer\" + LogFileFolderStructure.CreateUniqueFolderName();
     }
 
     /// <summary>
