@@ -5,7 +5,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Windows.Threading;
 using velridex.VelteLin;
 using RegressionScript.RegressionScript;
 
@@ -82,8 +81,7 @@ namespace analyzeregression
       // Returning null lets the runtime report its normal load failure instead of throwing here.
       if (!File.Exists(assemblyPath))
         return null;
-      Assembly assembly = Assembly.LoadFrom(assemblyPath);
-      return assembly;
+      return Assembly.LoadFrom(assemblyPath);
     }
 
     private static void SetInputParameters(IList<string> args)
@@ -208,7 +206,7 @@ namespace analyzeregression
       "  -o --output : path to resultfile [..\\RegressionResults\\RGR_testid1_testid2.xml]{1}" +
       "  -d --definition : path to xpath definition xml. [.\\RegressionXpaths.xml]{1}" +
       "  -h --help : Print help text{1}" +
-      "  -s --silent : No consoleoutput{1}", Path.GetFileNameWithoutExtension(Assembly.GetExecutingAssembly().Location), Environment.NewLine), default(MessageOutput.MsgType));
+      "  -s --silent : No consoleoutput{1}", Path.GetFileNameWithoutExtension(Assembly.GetExecutingAssembly().Location), Environment.NewLine), MessageOutput.MsgType.Default);
       // Callers can print the help text without ending the run by passing false.
       if (!exit) return;
       Logger.Log("--- Session end ---");
