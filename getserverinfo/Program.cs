@@ -168,11 +168,11 @@ namespace getserverinfo
             // A relative path is resolved against the current directory. Only the parent directory
             // is checked here; the file itself is neither created nor tested for write access.
             var fi = new FileInfo(outputString);
-            var direktory = fi.Directory;
+            var directory = fi.Directory;
 
-            if (direktory == null || !direktory.Exists)
+            if (directory == null || !directory.Exists)
             {
-                string msg = $"Output directory <{direktory?.FullName}> does not exist, aborting!";
+                string msg = $"Output directory <{directory?.FullName}> does not exist, aborting!";
                 MessageOutput.OutputMessage(msg, MessageOutput.MsgType.Error);
                 Logger.Log(msg);
                 return false;
