@@ -32,10 +32,10 @@ namespace tests
 
         private static string FindExeDir()
         {
-            // tests/bin/<Configuration>/net48/tests.dll -> 003_jmeterpp4qv/bin/<Configuration>/net48
+            // tests/bin/<Configuration>/net48/tests.dll -> jmeterpp4qv/bin/<Configuration>/net48
             var testsDir = Path.GetDirectoryName(new Uri(typeof(JmeterTests).Assembly.CodeBase).LocalPath);
             var configuration = new DirectoryInfo(testsDir).Parent.Name;
-            return Path.GetFullPath(Path.Combine(testsDir, "..", "..", "..", "..", "003_jmeterpp4qv", "bin", configuration, "net48"));
+            return Path.GetFullPath(Path.Combine(testsDir, "..", "..", "..", "..", "jmeterpp4qv", "bin", configuration, "net48"));
         }
 
         private static string Project(string scenario, string type = "LoadScript", string version = "12",
