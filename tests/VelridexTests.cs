@@ -98,7 +98,7 @@ namespace tests
 
                 // The generator, started as velridex starts it: from its folder, writing into the
                 // ScriptExecutor\DestJMXs folder that the build lays out beside the exe folder.
-                var generator = Path.GetFullPath(Path.Combine(TestsDir, "..", "..", "..", "..", "004_velridex", "bin",
+                var generator = Path.GetFullPath(Path.Combine(TestsDir, "..", "..", "..", "..", "velridex", "bin",
                     new DirectoryInfo(TestsDir).Parent.Name, "net48", "Generator"));
                 var jmx = Path.Combine(generator, "..", "..", "ScriptExecutor", "DestJMXs", "Sales.jmx");
                 File.Delete(jmx);
