@@ -66,7 +66,7 @@ namespace jmeterpp4qv
                 // Every read mutates the shared list: rotating by 3 characters moves exactly one
                 // "Xn," entry to the end, which holds only while each entry is three characters.
                 // Because of the trailing comma, Split always yields a final empty element.
-                _randomChartNumber = RotateStringTest(_randomChartNumber, -3);
+                _randomChartNumber = RotateString(_randomChartNumber, -3);
                 return _randomChartNumber.Split(',');
             }
         }
@@ -89,7 +89,7 @@ namespace jmeterpp4qv
         {
             get
             {
-                _randomCNumber = RotateStringTest(_randomCNumber, -3);
+                _randomCNumber = RotateString(_randomCNumber, -3);
                 return _randomCNumber.Split(',');
             }
         }
@@ -109,7 +109,7 @@ namespace jmeterpp4qv
         {
             get
             {
-                _randomRNumber = RotateStringTest(_randomRNumber, -3);
+                _randomRNumber = RotateString(_randomRNumber, -3);
                 return _randomRNumber.Split(',');
             }
         }
@@ -127,25 +127,25 @@ namespace jmeterpp4qv
         /// has 12 characters, so -3 becomes 9 and the result is "C1,C2,C3,C4,". Subject must not be
         /// empty, because % 0 throws DivideByZeroException.
         /// </summary>
-        static string RotateStringTest(string subject, int amount)
+        static string RotateString(string subject, int amount)
         {
-            char[] c = subject.ToCharArray();
-            int f = subject.Length;
+            char[] rotated = subject.ToCharArray();
+            int length = subject.Length;
             if (amount < 0)
             {
-                amount = f - -amount % f;
+                amount = length - -amount % length;
             }
             // An amount that is a whole multiple of the length leaves the string unchanged.
-            if (amount % f != 0)
+            if (amount % length != 0)
             {
-                for (int i = 0; i < f; i++)
+                for (int i = 0; i < length; i++)
                 {
-                    int n = (i + amount) % f;
-                    c[n] = subject[i];
+                    int target = (i + amount) % length;
+                    rotated[target] = subject[i];
                 }
             }
 
-            return new string(c);
+            return new string(rotated);
         }
     }
 }
