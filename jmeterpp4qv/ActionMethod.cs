@@ -11,9 +11,9 @@ namespace jmeterpp4qv
         {
             get
             {
-                // The enum member with value 0 uses the action alone. Trim drops the trailing
+                // A generic action uses the action alone. Trim drops the trailing
                 // space when Extractor is null or empty.
-                if (GroupType != 0)
+                if (GroupType != Program.XPathType.GenericAction)
                     return string.Format("{0} {1}", Action, Extractor).Trim();
                 return Action;
             }
