@@ -107,11 +107,11 @@ namespace jmeterpp4qv
                     return;
                 }
 
-                var scriptMethod = ReadString(ref configDoc , "/script" , "type" , false);
+                var scriptType = ReadString(ref configDoc , "/script" , "type" , false);
                 var scriptIsRegression = false;
-                if ( scriptMethod.Equals(LOAD_SCRIPT) )
+                if ( scriptType.Equals(LOAD_SCRIPT) )
                 { }
-                else if ( scriptMethod.Equals(REGRESSION_SCRIPT) )
+                else if ( scriptType.Equals(REGRESSION_SCRIPT) )
                     scriptIsRegression = true;
                 else
                 {
@@ -196,10 +196,10 @@ namespace jmeterpp4qv
                     "${__P(vLoopCount," + threadSettings[0 , 2] + ")}");
                 if ( !string.IsNullOrEmpty(threadSettings[0 , 3]) )
                 {
-                    var nbr = 1;
+                    var duration = 1;
                     // Scheduler mode and duration are switched on only for a positive integer. The
                     // value 0, or text, leaves the template's scheduler settings untouched.
-                    if ( int.TryParse(threadSettings[0 , 3] , out nbr) && nbr > 0 )
+                    if ( int.TryParse(threadSettings[0 , 3] , out duration) && duration > 0 )
                     {
                         ConsoleOutput("Duration: " + threadSettings[0 , 3] , true , false);
                         ChangeInnerTextFirst(ref templateDoc , targetNode + "/boolProp[@name='ThreadGroup.scheduler']" , "" ,
