@@ -785,10 +785,10 @@ namespace jmeterpp4qv
                         loopLevel++;
                     }
 
-                    var ze = ReadScript(ref configDoc ,
+                    var loopActions = ReadScript(ref configDoc ,
                         "/script/scenario/generic[@action='TESTLOOP'][" + loopNumber + "]/generic" , true);
 
-                    CreateScript(ze , ref mySourceDoc , ref configDoc , loopNumber , loopLevel);
+                    CreateScript(loopActions , ref mySourceDoc , ref configDoc , loopNumber , loopLevel);
                 }
             }
 
