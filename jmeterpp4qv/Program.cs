@@ -1317,7 +1317,7 @@ namespace jmeterpp4qv
                                         current.Value);
                             }
 
-                            var sourceNodeTestName = newNodeTestName != null
+                            var newTestName = newNodeTestName != null
                                 ? (newNodeTestName.Attributes != null
                                     ? (newNodeTestName.Attributes["testname"] != null
                                         ? newNodeTestName.Attributes["testname"].Value
@@ -1328,21 +1328,21 @@ namespace jmeterpp4qv
                             // The renamed testname, including its " #n" suffix, is passed in so
                             // the regression post-processor can record the exact transaction
                             // controller name.
-                            PreCloneModifications(ref newNode , current , sourceNodeTestName , current.NextObjectId,current.MinNbrSelections,current.MaxNbrSelections);
+                            PreCloneModifications(ref newNode , current , newTestName , current.NextObjectId,current.MinNbrSelections,current.MaxNbrSelections);
 
                             PreCloneTimerModifications(ref newNode , current.Timer , current.Deviation);
 
                             // append new node to current hashTree
-                            var isTimer = doc.DocumentElement.SelectSingleNode(targetNode);
-                            if ( isTimer != null )
+                            var targetHashTree = doc.DocumentElement.SelectSingleNode(targetNode);
+                            if ( targetHashTree != null )
                             {
                                 if ( Parameters.Type.Equals(REGRESSION_SCRIPT) && targetNodeResetNode != null )
                                 {
-                                    isTimer.InsertAfter(newNode , insertAfterNode);
+                                    targetHashTree.InsertAfter(newNode , insertAfterNode);
                                 }
                                 else
                                 {
-                                    isTimer.AppendChild(newNode);
+                                    targetHashTree.AppendChild(newNode);
                                 }
                             }
 
@@ -1359,17 +1359,17 @@ namespace jmeterpp4qv
                                 ConsoleOutput("Extractor: " + current.Controller , true , true);
                             }
 
-                            var tmp = doc.DocumentElement.SelectSingleNode(sourceNode +
-                                                                           "/following::hashTree");
+                            var templateHashTree = doc.DocumentElement.SelectSingleNode(sourceNode +
+                                                                                        "/following::hashTree");
 
                             // Extractors copy every child of the template's hashTree rather than
                             // the template element itself. Each child is patched with
                             // current.Value, which holds the next object's value at this point.
                             for ( var i = 0 ;
-                                tmp != null && i < tmp.ChildNodes.Count ;
+                                templateHashTree != null && i < templateHashTree.ChildNodes.Count ;
                                 i++ )
                             {
-                                var extractorNode = tmp.ChildNodes[i].CloneNode(true);
+                                var extractorNode = templateHashTree.ChildNodes[i].CloneNode(true);
 
                                 PreCloneModifications(ref extractorNode , current , string.Empty , current.Value,
                                     current.MinNbrSelections, current.MaxNbrSelections);
