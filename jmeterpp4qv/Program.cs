@@ -1005,9 +1005,9 @@ namespace jmeterpp4qv
                 }
                 else if ( node.Attributes != null )
                 {
-                    var tmp = node.Attributes[attribs];
-                    if ( tmp != null )
-                        output = tmp.Value;
+                    var attribute = node.Attributes[attribs];
+                    if ( attribute != null )
+                        output = attribute.Value;
                     else if ( !suppressError )
                         ConsoleOutput("ERROR: Attribute missing - " + attribs , true , false);
                 }
@@ -1552,40 +1552,40 @@ namespace jmeterpp4qv
                     // Chart extractors take the NoRotate seed set and everything else takes the
                     // rotating set. Each set must hold at least four entries for indexes 0 through
                     // 3.
-                    var intRamdomNumbers = (current.GroupType == XPathType.ChartExtractor
-                                               ? Parameters.RandomChartNumberNoRotate
-                                               : Parameters.RandomChartNumber);
+                    var randomNumbers = (current.GroupType == XPathType.ChartExtractor
+                                            ? Parameters.RandomChartNumberNoRotate
+                                            : Parameters.RandomChartNumber);
 
-                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUE1_" , intRamdomNumbers[0]);
-                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUE2_" , intRamdomNumbers[1]);
-                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUE3_" , intRamdomNumbers[2]);
-                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUE4_" , intRamdomNumbers[3]);
+                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUE1_" , randomNumbers[0]);
+                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUE2_" , randomNumbers[1]);
+                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUE3_" , randomNumbers[2]);
+                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUE4_" , randomNumbers[3]);
                 }
                 if ( testInput.InnerText.Contains("_SEEDVALUER1_") )
                 {
                     ConsoleOutput("Random seed variables inserted" , true , true);
 
-                    var intRamdomNumbers = (current.GroupType == XPathType.ChartExtractor
-                                               ? Parameters.RandomRNumberNoRotate
-                                               : Parameters.RandomRNumber);
+                    var randomNumbers = (current.GroupType == XPathType.ChartExtractor
+                                            ? Parameters.RandomRNumberNoRotate
+                                            : Parameters.RandomRNumber);
 
-                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUER1_" , intRamdomNumbers[0]);
-                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUER2_" , intRamdomNumbers[1]);
-                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUER3_" , intRamdomNumbers[2]);
-                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUER4_" , intRamdomNumbers[3]);
+                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUER1_" , randomNumbers[0]);
+                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUER2_" , randomNumbers[1]);
+                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUER3_" , randomNumbers[2]);
+                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUER4_" , randomNumbers[3]);
                 }
                 if ( testInput.InnerText.Contains("_SEEDVALUEC1_") )
                 {
                     ConsoleOutput("Random seed variables inserted" , true , true);
 
-                    var intRamdomNumbers = (current.GroupType == XPathType.ChartExtractor
-                                               ? Parameters.RandomCNumberNoRotate
-                                               : Parameters.RandomCNumber);
+                    var randomNumbers = (current.GroupType == XPathType.ChartExtractor
+                                            ? Parameters.RandomCNumberNoRotate
+                                            : Parameters.RandomCNumber);
 
-                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUEC1_" , intRamdomNumbers[0]);
-                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUEC2_" , intRamdomNumbers[1]);
-                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUEC3_" , intRamdomNumbers[2]);
-                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUEC4_" , intRamdomNumbers[3]);
+                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUEC1_" , randomNumbers[0]);
+                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUEC2_" , randomNumbers[1]);
+                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUEC3_" , randomNumbers[2]);
+                    testInput.InnerText = testInput.InnerText.Replace("_SEEDVALUEC4_" , randomNumbers[3]);
                 }
 
                 // Number of selected cells in a choisevariable 
