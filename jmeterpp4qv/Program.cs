@@ -1762,7 +1762,7 @@ namespace jmeterpp4qv
             }
         }
 
-        private static void RemoveDisabledNodes(ref XmlDocument newNode)
+        private static void RemoveDisabledNodes(ref XmlDocument xmldoc)
         {
             var removedObjects = 0;
             try
@@ -1782,21 +1782,17 @@ namespace jmeterpp4qv
                         // null, which is the loop's only normal exit. Elements without a testname
                         // count as kept, as do elements named in keepNodesList.
                         disabledNode = (from XmlNode xmlNode in
-                                            newNode.SelectNodes(
+                                            xmldoc.SelectNodes(
                                                 "/jmeterTestPlan/hashTree/hashTree//*[@enabled='false']")
-                                        select
-                                            new { xmlNode, enabled = xmlNode.Attributes?["enabled"] } into c
-                                        select
-                                            new { c,
-                                                   keepNode = c.xmlNode.Attributes?["testname"] == null ||
-                                                              keepNodesList.Any(
-                                                                  x => x.Equals(c.xmlNode.Attributes["testname"].Value)) }
-                                        into c
+                                        let enabled = xmlNode.Attributes?["enabled"]
+                                        let keepNode = xmlNode.Attributes?["testname"] == null ||
+                                                       keepNodesList.Any(
+                                                           x => x.Equals(xmlNode.Attributes["testname"].Value))
                                         where
-                                            c.c.enabled != null &&
-                                            c.c.enabled.Value.ToLowerInvariant().Equals("false") &&
-                                            !c.keepNode && !notRemovedNodes.Contains(c.c.xmlNode)
-                                        select c.c.xmlNode).First();
+                                            enabled != null &&
+                                            enabled.Value.ToLowerInvariant().Equals("false") &&
+                                            !keepNode && !notRemovedNodes.Contains(xmlNode)
+                                        select xmlNode).First();
                     }
                     catch
                     {
