@@ -1245,18 +1245,14 @@ namespace jmeterpp4qv
                                 // recursion included, so every renamed element gets a unique " #n"
                                 // suffix in emission order.
                                 newNodeTestName.Attributes["testname"].Value = current.Label + " #" +
-                                                                               Convert.ToString(
-                                                                                   _actionSequenceNumber =
-                                                                                       _actionSequenceNumber + 1);
+                                                                               Convert.ToString(++_actionSequenceNumber);
                             }
                             // add identification to transactioncontroller-name
                             else if ( !string.IsNullOrEmpty(identifier) && newNodeTestName?.Attributes != null )
                             {
                                 newNodeTestName.Attributes["testname"].Value = newNodeTestName.Attributes["testname"].Value +
                                                                                identifier + " #" +
-                                                                               Convert.ToString(
-                                                                                   _actionSequenceNumber =
-                                                                                       _actionSequenceNumber + 1);
+                                                                               Convert.ToString(++_actionSequenceNumber);
                             }
                             else if ( string.IsNullOrEmpty(identifier) &&
                                       current.Controller != "TESTLOOP" &&
@@ -1264,9 +1260,7 @@ namespace jmeterpp4qv
                                       newNodeTestName?.Attributes != null )
                             {
                                 newNodeTestName.Attributes["testname"].Value = newNodeTestName.Attributes["testname"].Value + " #" +
-                                                                               Convert.ToString(
-                                                                                   _actionSequenceNumber =
-                                                                                       _actionSequenceNumber + 1);
+                                                                               Convert.ToString(++_actionSequenceNumber);
                             }
 
                             // delete previously inserted loop value, and use local value instead
@@ -1447,7 +1441,7 @@ namespace jmeterpp4qv
             // switch files for random selections (checkfiles/temp)
             if ( testnameNode?.Attributes?["testname"] != null )
             {
-                switch ( Convert.ToString(testnameNode.Attributes["testname"].Value) )
+                switch ( testnameNode.Attributes["testname"].Value )
                 {
                     case "Searchterm from file":
                         var searchFromFileTrue = !string.IsNullOrWhiteSpace(current.SearchFromFile) &&
