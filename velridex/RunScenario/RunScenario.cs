@@ -225,10 +225,9 @@ namespace velridex.RunScenario
             var abortMenuItem = new MenuItem { Header = velridex.Properties.Resources.Abort, DataContext = dataContext};
             abortMenuItem.Click += OutputTab_Abort;
 
-            var customStyle = new ContentControl { Content = content, ContextMenu = new ContextMenu { Items = { closeMenuItem, abortMenuItem } } };
+            var header = new ContentControl { Content = content, ContextMenu = new ContextMenu { Items = { closeMenuItem, abortMenuItem } } };
 
-            var stackPanel = new TabItem { Header = customStyle };
-            return stackPanel;
+            return new TabItem { Header = header };
         }
 
         public void AbortScenario()
@@ -273,11 +272,11 @@ namespace velridex.RunScenario
         {
             // Each enum member is listed under its localized description attribute if it has one,
             // otherwise under its name. Advanced types are left out unless advancedUser is true.
-            return Enum.GetValues(typeof(RunScenarioItem.RunItemType)).Cast<object>().Select(name =>
-                               new { name, attribute = Attribute.GetCustomAttribute(name.GetType().GetField(name.ToString()), typeof(LocalizedEnumDescriptionAttribute)) as LocalizedEnumDescriptionAttribute })
-                                    .Select(a => new { a, itemName = a.attribute == null ? a.name.ToString() : a.attribute.Description })
-                                    .Where(a => advancedUser || !RunScenarioItem.IsRunItemTypeAdvanced((RunScenarioItem.RunItemType)a.a.name))
-                                    .Select(a => new RunScenarioItemTypeListItem((RunScenarioItem.RunItemType)a.a.name, a.itemName));
+            return Enum.GetValues(typeof(RunScenarioItem.RunItemType)).Cast<object>().Select(type =>
+                               new { type, attribute = Attribute.GetCustomAttribute(type.GetType().GetField(type.ToString()), typeof(LocalizedEnumDescriptionAttribute)) as LocalizedEnumDescriptionAttribute })
+                                    .Select(a => new { a, itemName = a.attribute == null ? a.type.ToString() : a.attribute.Description })
+                                    .Where(a => advancedUser || !RunScenarioItem.IsRunItemTypeAdvanced((RunScenarioItem.RunItemType)a.a.type))
+                                    .Select(a => new RunScenarioItemTypeListItem((RunScenarioItem.RunItemType)a.a.type, a.itemName));
         }
 
 #endregion
@@ -344,10 +343,9 @@ namespace velridex.RunScenario
                         // tab left from an earlier run of the same item is simply closed.
                         if ( tabOutput != null && item.Output == targetTab.Content )
                         {
-                            var scriptOutput = tabOutput;
                             // A running process blocks Close, while Abort stops it first and keeps
                             // the tab open with an "Aborted" line.
-                            if ( scriptOutput.ProcessRunning )
+                            if ( tabOutput.ProcessRunning )
                             {
                                 if ( abort == false )
                                 {
@@ -355,7 +353,7 @@ namespace velridex.RunScenario
                                     return;
                                 }
 
-                                scriptOutput.Stop();
+                                tabOutput.Stop();
                             }
 
                             if ( abort == false )
@@ -368,7 +366,7 @@ namespace velridex.RunScenario
                             }
                             else
                             {
-                                scriptOutput.AddLine( velridex.Properties.Resources.Aborted___ );
+                                tabOutput.AddLine( velridex.Properties.Resources.Aborted___ );
                             }
                             return;
                         }
@@ -506,7 +504,7 @@ namespace velridex.RunScenario
             #region start collect log files
 
             // HACK: Threading
-            var t = new System.Threading.Thread( () =>
+            var collectLogs = new System.Threading.Thread( () =>
             {
                 var logGetterWpfWindow = 
                     new LogGetterWPFWindow( new Collection<string>{server},
@@ -519,9 +517,9 @@ namespace velridex.RunScenario
                 Dispatcher.Run();
             } );
 
-            t.SetApartmentState( System.Threading.ApartmentState.STA );
-            t.IsBackground = true; // make sure it is killed when app terminates
-            t.Start();
+            collectLogs.SetApartmentState( System.Threading.ApartmentState.STA );
+            collectLogs.IsBackground = true; // make sure it is killed when app terminates
+            collectLogs.Start();
 
             #endregion
         }
