@@ -35,9 +35,9 @@ namespace velridex.RunScenario
                 {
                     case RunItemType.XmlScript:
                     case RunItemType.JmxScript:
-                        RunScenarioScriptOutput outrs = (Output as RunScenarioScriptOutput);
+                        RunScenarioScriptOutput scriptOutput = (Output as RunScenarioScriptOutput);
 
-                        if (outrs != null) return outrs.ProcessRunning;
+                        if (scriptOutput != null) return scriptOutput.ProcessRunning;
 
                         OutputPopupForm form = (Output as OutputPopupForm);
 
@@ -243,7 +243,7 @@ namespace velridex.RunScenario
                 // run. {4} is the plan. {5} is the timestamp in yyMMddHHmmss form, for example
                 // 240131235959. {6} is the ScriptExecutor folder. {7} is a suffix that keeps log
                 // names unique, or nothing.
-                Process compProc = new Process
+                Process jmeterProcess = new Process
                 {
                     StartInfo =
                     {
@@ -257,7 +257,7 @@ namespace velridex.RunScenario
                 // nothing is started and Output stays as it was.
                 if (!IsJavaAndHeapsizeOk(strHeapsize)) return;
 
-                Logger.Log("javaexecutionarguments: " + compProc.StartInfo.Arguments);
+                Logger.Log("javaexecutionarguments: " + jmeterProcess.StartInfo.Arguments);
                 try
                 {
                     // A GUI run has no output window. Its output is redirected and read away unseen,
@@ -266,21 +266,21 @@ namespace velridex.RunScenario
                     // process.
                     if ((tabOutput == null) && openInGui)
                     {
-                        compProc.StartInfo.UseShellExecute = false;
-                        compProc.StartInfo.RedirectStandardOutput = true;
-                        compProc.StartInfo.RedirectStandardError = true;
-                        compProc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                        compProc.StartInfo.CreateNoWindow = true;
-                        compProc.EnableRaisingEvents = true;
-                        compProc.Exited += ProcOnExited;
-                        compProc.Start();
-                        compProc.BeginOutputReadLine();
-                        compProc.BeginErrorReadLine();
+                        jmeterProcess.StartInfo.UseShellExecute = false;
+                        jmeterProcess.StartInfo.RedirectStandardOutput = true;
+                        jmeterProcess.StartInfo.RedirectStandardError = true;
+                        jmeterProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                        jmeterProcess.StartInfo.CreateNoWindow = true;
+                        jmeterProcess.EnableRaisingEvents = true;
+                        jmeterProcess.Exited += ProcOnExited;
+                        jmeterProcess.Start();
+                        jmeterProcess.BeginOutputReadLine();
+                        jmeterProcess.BeginErrorReadLine();
                     } else
                     {
                         if (tabOutput == null)
                         {
-                            OutputPopupForm popup = new OutputPopupForm(compProc) { Text = JmxfileInfo.FullName };
+                            OutputPopupForm popup = new OutputPopupForm(jmeterProcess) { Text = JmxfileInfo.FullName };
                             popup.Start(false);
                             Output = popup;
                         }
@@ -294,14 +294,14 @@ namespace velridex.RunScenario
                             if (ExecutionFinishedOk != null) tabOutput.ExecutionFinishedOk += ForwardExecutionFinishedOk;
                             if (ExecutionFinishedError != null) tabOutput.ExecutionFinishedError += ForwardExecutionFinishedError;
 
-                            tabOutput.Start(compProc, _summary);
+                            tabOutput.Start(jmeterProcess, _summary);
                             Output = tabOutput;
                         }
                     }
                 }
                 catch (FileNotFoundException)
                 {
-                    System.Windows.Forms.MessageBox.Show(Properties.Resources.Could_not_find_file_ + compProc.StartInfo.FileName,
+                    System.Windows.Forms.MessageBox.Show(Properties.Resources.Could_not_find_file_ + jmeterProcess.StartInfo.FileName,
                         Properties.Resources.Error, System.Windows.Forms.MessageBoxButtons.OK);
                 }
                 catch (Exception ex)
@@ -423,10 +423,10 @@ namespace velridex.RunScenario
                         popup.Close();
                         break;
                     }
-                    RunScenarioScriptOutput outrs = Output as RunScenarioScriptOutput;
-                    if (outrs != null)
+                    RunScenarioScriptOutput scriptOutput = Output as RunScenarioScriptOutput;
+                    if (scriptOutput != null)
                     {
-                        outrs.Stop();
+                        scriptOutput.Stop();
                         break;
                     }
                     Logger.Log("RunScenarioItem::AbortAction: Action Output is of Unknown type - " + Output.GetType());
