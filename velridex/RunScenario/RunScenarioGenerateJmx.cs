@@ -43,7 +43,7 @@ namespace velridex.RunScenario
 
             var fileInfo = new FileInfo(xmlFilePath);
             var outputFileName = Path.GetFileNameWithoutExtension(fileInfo.FullName);
-            var removeVerbosiveValue = GuiSettings.GetSettingsValueAsBool("enableVerbosiveGenerator") ?? false;
+            var verbosive = GuiSettings.GetSettingsValueAsBool("enableVerbosiveGenerator") ?? false;
 
             // The output path is relative to the Generator working directory, so it lands two
             // levels up under ScriptExecutor\DestJMXs, named after the input file, e.g. plan.xml
@@ -52,7 +52,7 @@ namespace velridex.RunScenario
                 "--input=\"{0}\" --output=\"..\\..\\ScriptExecutor\\DestJMXs\\{1}.jmx\" --remove {2}",
                 fileInfo.FullName,
                 outputFileName,
-                removeVerbosiveValue ? "--verbosive" : "");
+                verbosive ? "--verbosive" : "");
 
             try
             {
@@ -74,14 +74,14 @@ namespace velridex.RunScenario
             catch (FileNotFoundException)
             {
                 // FileName already holds the full generator path.
-                var value = $"{Resources.Could_not_find_file_}{generateJmxProcess.StartInfo.FileName}";
+                var message = $"{Resources.Could_not_find_file_}{generateJmxProcess.StartInfo.FileName}";
                 if (taboutput == null)
                 {
-                    MsgBox.Show(value, Resources.Error, MsgBoxButton.OK, MsgBoxIcon.Error);
+                    MsgBox.Show(message, Resources.Error, MsgBoxButton.OK, MsgBoxIcon.Error);
                 }
                 else
                 {
-                    taboutput.AddLine(value);
+                    taboutput.AddLine(message);
                     if (summary != null)
                     {
                         summary.summaryActionStatus.Text = "Error: " + Resources.Could_not_find_file_;
