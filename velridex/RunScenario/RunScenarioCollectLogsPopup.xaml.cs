@@ -15,9 +15,9 @@ namespace velridex.RunScenario
         {
             // Turns the resource bitmap into a WPF image source for the window icon; the bitmap
             // handle is released once the icon has copied the pixels.
-            var intPtr = velridex.DravaLix.Properties.Resources.collectlogs32px.GetHbitmap();
-            Icon = Imaging.CreateBitmapSourceFromHBitmap(intPtr, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-            NativeMethods.DeleteObject(intPtr);
+            var hBitmap = velridex.DravaLix.Properties.Resources.collectlogs32px.GetHbitmap();
+            Icon = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+            NativeMethods.DeleteObject(hBitmap);
             InitializeComponent();
         }
 

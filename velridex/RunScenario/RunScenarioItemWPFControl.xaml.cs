@@ -258,8 +258,8 @@ namespace velridex.RunScenario
             {
                 // Selection fades from transparent to the system highlight colour over 400 ms,
                 // then stays there because AutoReverse is off.
-                var color = Brushes.Transparent.Color;
-                var lastColor = SystemColors.HighlightBrush.Color;
+                var fromColor = Brushes.Transparent.Color;
+                var toColor = SystemColors.HighlightBrush.Color;
                 // A new brush is created here because the shared Brushes.Transparent is frozen and
                 // cannot be animated. The brush has to be assigned to Background before
                 // BeginAnimation so that the row shows the animated colour.
@@ -270,7 +270,7 @@ namespace velridex.RunScenario
                     (TimeSpan.FromMilliseconds(400));
 
                 // Construct the animation.
-                var ani = new Animation.ColorAnimation(color, lastColor, animDuration)
+                var animation = new Animation.ColorAnimation(fromColor, toColor, animDuration)
                 {
                     AutoReverse = false
                 };
@@ -279,7 +279,7 @@ namespace velridex.RunScenario
                 // remains readable.
                 bg.Opacity = 0.7;
                 Background = bg;
-                bg.BeginAnimation(SolidColorBrush.ColorProperty, ani);
+                bg.BeginAnimation(SolidColorBrush.ColorProperty, animation);
             }
             else
                 Background = Brushes.Transparent;
