@@ -81,8 +81,8 @@ namespace velridex.UserControls
                 // any failure is logged rather than stopping the reload.
                 if (_actionControls.Count == 1)
                 {
-                    var sct = _actionControls[0].GetActionWithValues() as ISheetScenarioAction;
-                    var _ = sct.SheetAction;
+                    var sheetScenarioAction = _actionControls[0].GetActionWithValues() as ISheetScenarioAction;
+                    var _ = sheetScenarioAction.SheetAction;
                 }
             }
             catch (Exception ex)
@@ -136,8 +136,7 @@ namespace velridex.UserControls
 
         private void _actionControls_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            var handle = Changed;
-            handle?.Invoke();
+            Changed?.Invoke();
         }
 
         private void Clear()
@@ -179,11 +178,11 @@ namespace velridex.UserControls
 
                     if (ctrl.ScenarioAction != null && ctrl.ScenarioAction.Config.Mapping.Equals("TESTLOOP"))
                     {
-                        var s = ScriptDocument.GetTestLoopChangeSheetAction(ctrl.ScenarioAction);
+                        var loopSheetAction = ScriptDocument.GetTestLoopChangeSheetAction(ctrl.ScenarioAction);
 
-                        if (s != null)
+                        if (loopSheetAction != null)
                         {
-                            sheet = _qvDocument.FindSheet(s.ConnectedToObjectId);
+                            sheet = _qvDocument.FindSheet(loopSheetAction.ConnectedToObjectId);
                             break;
                         }
                     }
@@ -192,11 +191,11 @@ namespace velridex.UserControls
                 sheet = sheet ?? _qvSheetOverride ?? _qvDocument.DefaultSheet;
             }
 
-            ActionSelectionWPFControl ctrl2 = new ActionSelectionWPFControl(_qvDocument, sheet, insertNew ? null : wrappedAction, this);
+            ActionSelectionWPFControl newControl = new ActionSelectionWPFControl(_qvDocument, sheet, insertNew ? null : wrappedAction, this);
 
-            ctrl2.ActionSelectionChanged += ctrl_ActionSelectionChanged;
-            ctrl2.ActionSelectionDeleted += ctrl_ActionSelectionDeleted;
-            ctrl2.ActionSelectionInsert += ctrl_ActionSelectionInsert;
+            newControl.ActionSelectionChanged += ctrl_ActionSelectionChanged;
+            newControl.ActionSelectionDeleted += ctrl_ActionSelectionDeleted;
+            newControl.ActionSelectionInsert += ctrl_ActionSelectionInsert;
 
             // While the document is loading, the change event is unhooked around the insert so
             // each created control does not trigger a full view refresh; it is rehooked right
@@ -205,7 +204,7 @@ namespace velridex.UserControls
             {
                 _actionControls.CollectionChanged -= _actionControls_CollectionChanged;
             }
-            _actionControls.Insert(idx, ctrl2);
+            _actionControls.Insert(idx, newControl);
             if (Document.IsLoadingDocument)
             {
                 _actionControls.CollectionChanged += _actionControls_CollectionChanged;
@@ -217,7 +216,7 @@ namespace velridex.UserControls
                 DoAddTimer(idx, sheet);
             }
 
-            return ctrl2;
+            return newControl;
         }
         
         // For adding an Uniform Timer with default settings according to Settings, to an empty description when adding a new action/scenario. 
@@ -231,48 +230,48 @@ namespace velridex.UserControls
                 return;
             }
 
-            var lastCtrl = _actionControls.ElementAt((Math.Max(idx, 1)) - 1);
+            var lastCtrl = _actionControls.ElementAt(Math.Max(idx, 1) - 1);
 
             if (lastCtrl == null)
             {
                 return;
             }
 
-            var ctrl2 = new ActionSelectionWPFControl(_qvDocument, sheet, null, null);
+            var timerControl = new ActionSelectionWPFControl(_qvDocument, sheet, null, null);
 
-            ctrl2.ActionSelectionChanged += ctrl_ActionSelectionChanged;
-            ctrl2.ActionSelectionDeleted += ctrl_ActionSelectionDeleted;
-            ctrl2.ActionSelectionInsert += ctrl_ActionSelectionInsert;
+            timerControl.ActionSelectionChanged += ctrl_ActionSelectionChanged;
+            timerControl.ActionSelectionDeleted += ctrl_ActionSelectionDeleted;
+            timerControl.ActionSelectionInsert += ctrl_ActionSelectionInsert;
 
             // The timer type is found by its display text in the action list, so DefaultTimerType
             // must match an entry's text exactly.
-            var item = ctrl2.ddlActions.Items.Cast<object>().FirstOrDefault(entry => entry.ToString().Equals(uTimerStr));
+            var item = timerControl.ddlActions.Items.Cast<object>().FirstOrDefault(entry => entry.ToString().Equals(uTimerStr));
 
             if (item == null)
             {
                 return;
             }
 
-            ctrl2.ddlActions.SelectedItem = item;
+            timerControl.ddlActions.SelectedItem = item;
 
             // The timer and deviation editors are taken from the first child of the action panel,
             // which is expected to be a SimpleScenarioActionView.
-            var timerViewComponent = ((SimpleScenarioActionView)ctrl2.actionPanel.Children[0]).GetChild<Actions.ViewComponents.TimerViewComponent>(0);
+            var timerViewComponent = ((SimpleScenarioActionView)timerControl.actionPanel.Children[0]).GetChild<Actions.ViewComponents.TimerViewComponent>(0);
 
             if (timerViewComponent != null)
             {
                 timerViewComponent.Value = DefaultTimer;
             }
 
-            var deviationViewComponent = ((SimpleScenarioActionView)ctrl2.actionPanel.Children[0]).GetChild<Actions.ViewComponents.DeviationViewComponent>(0);
+            var deviationViewComponent = ((SimpleScenarioActionView)timerControl.actionPanel.Children[0]).GetChild<Actions.ViewComponents.DeviationViewComponent>(0);
 
             if (deviationViewComponent != null) {
 
                 deviationViewComponent.Value = DefaultDeviation;
             }
 
-            _actionControls.Insert(idx + 1, ctrl2);
-            ctrl2.BringIntoView();
+            _actionControls.Insert(idx + 1, timerControl);
+            timerControl.BringIntoView();
             UpdateParentScenarioChildren();
         }
 
@@ -317,12 +316,12 @@ namespace velridex.UserControls
                 return;
             }
 
-            bool da = false;
+            bool removedSheetSwitch = false;
             var currentIdx = _actionControls.IndexOf(sender);
 
             if (sender.ScenarioAction is IChangeSheetScenarioAction)
             {
-                da = true;
+                removedSheetSwitch = true;
             }
 
             // The index is captured before removal, so after RemoveAt, currentIdx points at the
@@ -332,25 +331,25 @@ namespace velridex.UserControls
             // Removing a sheet switch re-points the following steps, up to the next sheet switch,
             // to the previous switch's sheet, or else to the parent step's sheet, or else to the
             // document default.
-            if (da)
+            if (removedSheetSwitch)
             {
-                var currentIdx2 = currentIdx;
+                var previousSwitchIdx = currentIdx;
                 IQvSheet existSheet = null;
 
                 do
                 {
-                    currentIdx2 = currentIdx2 - 1;
-                } while (currentIdx2 > -1 && !(_actionControls[currentIdx2].GetActionWithValues() is IChangeSheetScenarioAction));
+                    previousSwitchIdx = previousSwitchIdx - 1;
+                } while (previousSwitchIdx > -1 && !(_actionControls[previousSwitchIdx].GetActionWithValues() is IChangeSheetScenarioAction));
 
-                if (currentIdx2 > -1 && currentIdx2 != currentIdx)
+                if (previousSwitchIdx > -1 && previousSwitchIdx != currentIdx)
                 {
-                    existSheet = _qvDocument.FindSheet(_actionControls[currentIdx2].GetActionWithValues().ConnectedToObjectId);
+                    existSheet = _qvDocument.FindSheet(_actionControls[previousSwitchIdx].GetActionWithValues().ConnectedToObjectId);
                 }
-                else if (currentIdx2 == -1 && ParentControl != null)
+                else if (previousSwitchIdx == -1 && ParentControl != null)
                 {
                     existSheet = ParentControl.Sheet;
                 }
-                else if (currentIdx2 == -1)
+                else if (previousSwitchIdx == -1)
                 {
                     existSheet = _qvDocument.DefaultSheet;
                 }
@@ -396,7 +395,7 @@ namespace velridex.UserControls
                     {
                         // IndexOf returns -1 for an unknown sender, which gives 0 here and skips
                         // the propagation.
-                        var idx = (_actionControls.IndexOf(sender)) + 1;
+                        var idx = _actionControls.IndexOf(sender) + 1;
 
                         if (idx > 0)
                         {
@@ -404,11 +403,11 @@ namespace velridex.UserControls
 
                             if (scenarioAction.Config.Mapping.Equals("TESTLOOP"))
                             {
-                                var s = ScriptDocument.GetTestLoopChangeSheetAction(scenarioAction);
+                                var loopSheetAction = ScriptDocument.GetTestLoopChangeSheetAction(scenarioAction);
 
-                                if (s != null)
+                                if (loopSheetAction != null)
                                 {
-                                    existSheet = _qvDocument.FindSheet(s.ConnectedToObjectId);
+                                    existSheet = _qvDocument.FindSheet(loopSheetAction.ConnectedToObjectId);
                                 }
                             }
                             else
@@ -436,11 +435,11 @@ namespace velridex.UserControls
 
                                 if (ctrl.ScenarioAction != null && ctrl.ScenarioAction.Config.Mapping.Equals("TESTLOOP"))
                                 {
-                                    var s = ScriptDocument.GetTestLoopChangeSheetAction(ctrl.ScenarioAction);
+                                    var loopSheetAction = ScriptDocument.GetTestLoopChangeSheetAction(ctrl.ScenarioAction);
 
-                                    if (s != null)
+                                    if (loopSheetAction != null)
                                     {
-                                        existSheet = _qvDocument.FindSheet(s.ConnectedToObjectId) ?? existSheet;
+                                        existSheet = _qvDocument.FindSheet(loopSheetAction.ConnectedToObjectId) ?? existSheet;
                                     }
                                 }
                                 ctrl.Sheet = existSheet;
@@ -455,8 +454,7 @@ namespace velridex.UserControls
                             }
                         }
 
-                        var handle = Changed;
-                        handle?.Invoke();
+                        Changed?.Invoke();
                     }
                 }
             }
