@@ -79,21 +79,21 @@ namespace velridex.UserControls
 
                 // Only the first child of actionPanel is treated as the view; Refresh always keeps
                 // at most one child there.
-                var cont = actionPanel.Children[0] as IActionView;
-                if (cont != null)
+                var view = actionPanel.Children[0] as IActionView;
+                if (view != null)
                 {
                     // The view is rebound only when the sheet actually differs. Two nulls count as
                     // equal, so they skip the rebinding.
-                    if (cont.GetSheet() == null || value == null ||
-                        !cont.GetSheet().Equals(value))
+                    if (view.GetSheet() == null || value == null ||
+                        !view.GetSheet().Equals(value))
                     {
-                        if (cont.GetSheet() != null || value != null)
+                        if (view.GetSheet() != null || value != null)
                         {
                             // TESTLOOP views are not bound as belonging to the sheet; they get the
                             // sheet below with belonging set to false.
                             if (!ScenarioAction.Config.Mapping.Equals("TESTLOOP"))
                             {
-                                cont.SetSheetBelonging(value, true);
+                                view.SetSheetBelonging(value, true);
                             }
                         }
                     }
@@ -102,7 +102,7 @@ namespace velridex.UserControls
                 if (ScenarioAction != null && ScenarioAction.Config.Mapping.Equals("TESTLOOP"))
                 {
                     //set sheet in extractor to not belonging to sheet!
-                    if (cont != null) cont.SetSheetBelonging(value, false);
+                    if (view != null) view.SetSheetBelonging(value, false);
                 }
                 else
                 {
@@ -177,7 +177,7 @@ namespace velridex.UserControls
                 ddlActions.Items.Clear();
                 ddlActions.Items.Add(unkown);
                 unkown.Properties = scenarioAction.Properties;
-                var unlabel = new Label()
+                var unsupportedLabel = new Label()
                 {
                     Content = velridex.Properties.Resources.UnSupported,
                     Visibility = Visibility.Visible,
@@ -195,13 +195,13 @@ namespace velridex.UserControls
                     {
                         // For example, properties a=1 and b=x give the text "<UnSupported> a=\"1\"
                         // b=\"x\"".
-                        unlabel.Content += $" {val.Key}=\"{val.Value}\"";
+                        unsupportedLabel.Content += $" {val.Key}=\"{val.Value}\"";
                     }
                 }
                 // A rebuild replaces the label of the one before.
                 if (_unsupportedLabel != null) actionGrid.Children.Remove(_unsupportedLabel);
-                _unsupportedLabel = unlabel;
-                actionGrid.Children.Add(unlabel);
+                _unsupportedLabel = unsupportedLabel;
+                actionGrid.Children.Add(unsupportedLabel);
                 ActionIsUnsupported = true;
                 try
                 {
@@ -464,12 +464,10 @@ namespace velridex.UserControls
             // own extractor views.
             foreach (var control in actionPanel.Children.OfType<CompositeViewComponent>().SelectMany(comp => comp.Manager.ActionControls))
             {
+                foreach (var action in control.actionPanel.Children.OfType<SimpleExtractorScenarioActionView>())
                 {
-                    foreach (var action in control.actionPanel.Children.OfType<SimpleExtractorScenarioActionView>())
-                    {
-                        if (action.Extractor != null)
-                            action.Extractor.SetWarning();
-                    }
+                    if (action.Extractor != null)
+                        action.Extractor.SetWarning();
                 }
             }
             foreach (var action in actionPanel.Children.OfType<SimpleExtractorScenarioActionView>())
