@@ -182,7 +182,7 @@ namespace velridex.UserControls
                 return;
             }
 
-            var p = new[]{ file1, file2 };
+            var files = new[]{ file1, file2 };
             _backgroundWorker = new BackgroundWorker
                                 {
                                     WorkerReportsProgress = true,
@@ -194,7 +194,7 @@ namespace velridex.UserControls
 
             _backgroundWorker.DoWork += BackgroundWorker_DoWork;
             _backgroundWorker.RunWorkerCompleted += BackgroundWorker_RunWorkerCompleted;
-            _backgroundWorker.RunWorkerAsync(p);
+            _backgroundWorker.RunWorkerAsync(files);
         }
 
         /// <summary>
@@ -220,7 +220,7 @@ namespace velridex.UserControls
         {
             CompareButtonsEnabled(false);
 
-            var p = (string[])args.Argument;
+            var files = (string[])args.Argument;
 
             // The XPath definitions file is picked per run from the binaries option. The NoMD5
             // variant skips checksum comparisons.
@@ -234,7 +234,7 @@ namespace velridex.UserControls
 
             // On failure the partial results are still kept, and the totals below are still
             // computed from whatever the collection holds.
-            if (!xmlComparer.Compare(p[0], p[1], _returnObjectDetailsCollection, ref xmlOutputFile ,ProgramManager.MainDispatcher))
+            if (!xmlComparer.Compare(files[0], files[1], _returnObjectDetailsCollection, ref xmlOutputFile ,ProgramManager.MainDispatcher))
             {
                 var msg = Properties.Resources.RegressionScriptCompare_failed_or_cancelled;
                 msg += " Error(s): ";
@@ -246,8 +246,8 @@ namespace velridex.UserControls
             if (!string.IsNullOrWhiteSpace(xmlOutputFile))
             {
                 _xmlOutputFile = xmlOutputFile;
-                _path1 = p[0];
-                _path2 = p[1];
+                _path1 = files[0];
+                _path2 = files[1];
             }
 
             // These three marshal to the UI thread with BeginInvoke at Normal priority, which runs
@@ -427,13 +427,13 @@ namespace velridex.UserControls
                 return;
             }
 
-            string command1;
+            string command;
             // A registered command containing %1 gets the visualizer path substituted. Otherwise
             // the path is appended as the argument.
             if (garvovexView.Contains("%1"))
-                command1 = garvovexView.Replace("%1", WorkingDirectory + @"\RegressionVisualizer.qvw");
+                command = garvovexView.Replace("%1", WorkingDirectory + @"\RegressionVisualizer.qvw");
             else
-                command1 = garvovexView + @" " + WorkingDirectory + @"\RegressionVisualizer.qvw";
+                command = garvovexView + @" " + WorkingDirectory + @"\RegressionVisualizer.qvw";
 
             var path1 = Path.GetDirectoryName(_path1);
             var path2 = Path.GetDirectoryName(_path2);
@@ -449,17 +449,17 @@ namespace velridex.UserControls
             // Spaces in the values become %20 so each one stays a single token on the command line
             // and through the split below. /l and the /vv variables pass the comparison output and
             // folders to the visualizer document.
-            command1 += " " + "/l /vvFileName=" + _xmlOutputFile.Replace(" ", "%20") +
+            command += " " + "/l /vvFileName=" + _xmlOutputFile.Replace(" ", "%20") +
                        " /vvPath1=" + path1.Replace(" ", "%20") +
                        " /vvPath2=" + path2.Replace(" ", "%20");
 
             // Splits at the first space into program and argument string, or after the closing
             // quote of a quoted program path. The options appended above guarantee a second part
             // exists.
-            command1 = command1.TrimStart();
-            var commandItems = command1.StartsWith("\"")
-                ? command1.Substring(1).Split(new[] { '"' }, 2)
-                : command1.Split(new[] { ' ' }, 2);
+            command = command.TrimStart();
+            var commandItems = command.StartsWith("\"")
+                ? command.Substring(1).Split(new[] { '"' }, 2)
+                : command.Split(new[] { ' ' }, 2);
 
             var process = new Process
                           {
