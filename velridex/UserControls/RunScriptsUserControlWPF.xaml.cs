@@ -172,10 +172,10 @@ namespace velridex.UserControls
         {
             e.Handled = true;
 
-            string s;
-            if (!GuiSettings.ValidateCurrentSettings(out s))
+            string message;
+            if (!GuiSettings.ValidateCurrentSettings(out message))
             {
-                MessageOutput.OutputMessage(string.IsNullOrWhiteSpace(s) ? Properties.Resources.Invalid_settings : s, MessageOutput.MsgType.Error);
+                MessageOutput.OutputMessage(string.IsNullOrWhiteSpace(message) ? Properties.Resources.Invalid_settings : message, MessageOutput.MsgType.Error);
                 return;
             }
 
@@ -395,23 +395,20 @@ namespace velridex.UserControls
 
         private void BtnBrowseShow(bool show)
         {
-            var btn = btnBrowse;
-            btn.IsEnabled = show;
-            btn.Visibility = show ? Visibility.Visible : Visibility.Hidden;
+            btnBrowse.IsEnabled = show;
+            btnBrowse.Visibility = show ? Visibility.Visible : Visibility.Hidden;
         }
 
         private void LblFileShow(bool show)
         {
-            var lbl = lblFile;
-            lbl.IsEnabled = show;
-            lbl.Visibility = show ? Visibility.Visible : Visibility.Hidden;
+            lblFile.IsEnabled = show;
+            lblFile.Visibility = show ? Visibility.Visible : Visibility.Hidden;
         }
 
         private void TbFileShow(bool show)
         {
-            var tb = tbFile;
-            tb.IsEnabled = show;
-            tb.Visibility = show ? Visibility.Visible : Visibility.Hidden;
+            tbFile.IsEnabled = show;
+            tbFile.Visibility = show ? Visibility.Visible : Visibility.Hidden;
             // Clearing the chosen file on hide means a file picked under one type cannot be
             // submitted after switching to another type.
             if (!show)
@@ -423,9 +420,8 @@ namespace velridex.UserControls
 
         private void AddActionBtnOkShow(bool show)
         {
-            var bt = addActionBtnOk;
-            bt.IsEnabled = show;
-            bt.Visibility = show ? Visibility.Visible : Visibility.Hidden;
+            addActionBtnOk.IsEnabled = show;
+            addActionBtnOk.Visibility = show ? Visibility.Visible : Visibility.Hidden;
         }
 
         /// <summary>
@@ -541,13 +537,11 @@ namespace velridex.UserControls
             listboxInfo.Items.Clear();
             stackPanelSummaryTab.Children.Clear();
 
-            var summary = tabSummary;
-            var info = tabInfo;
             // Rebuild the tab list with only Info and Summary, in that order, which drops any
             // other tabs.
             tabControlOutput.Items.Clear();
-            tabControlOutput.Items.Add(info);
-            tabControlOutput.Items.Add(summary);
+            tabControlOutput.Items.Add(tabInfo);
+            tabControlOutput.Items.Add(tabSummary);
 
             return true;
         }
@@ -675,7 +669,7 @@ namespace velridex.UserControls
         {
             try
             {
-                bool b = true;
+                bool jmeterFound = true;
 
                 var dir = new DirectoryInfo(tbJmeterPath.Text);
                 if (dir.Exists)
@@ -686,18 +680,18 @@ namespace velridex.UserControls
                     var jmeterjarfile = new FileInfo(dir.FullName + "\\ApacheJMeter.jar");     // Drawback, must hardcode.
                     if (!jmeterjarfile.Exists)
                     {
-                        b = false;
+                        jmeterFound = false;
                     }
 
                     Logger.Log("Jmeter found: " + jmeterjarfile.FullName);
                 }
                 else
                 {
-                    b = false;
+                    jmeterFound = false;
                 }
 
                 // On any failure the setting is left unchanged and the box stays italic.
-                if (!b)
+                if (!jmeterFound)
                 {
                     Logger.Log("RunScriptsUserControlWPF::ValidateAndSaveJmeterPath: Error finding JMeter");
                     MessageOutput.OutputMessage(Properties.Resources.Error_finding_Jmeter__please_check_path, MessageOutput.MsgType.Error);
@@ -747,11 +741,11 @@ namespace velridex.UserControls
 
         private void ValidateAndSaveHeapSize()
         {
-            int i;
+            int heapSize;
             // Typing already admits digits only, dropped text does not. This parse catches that,
             // empty text and values above int.MaxValue, such as "99999999999". The text is stored
             // as typed, not the parsed number.
-            if (!int.TryParse(tbHeapSize.Text, out i))
+            if (!int.TryParse(tbHeapSize.Text, out heapSize))
             {
                 Logger.Log("Bad heapsize: " + tbHeapSize.Text);
                 MessageOutput.OutputMessage(Properties.Resources.Illegal_value_of_heap_size__Value_not_used_, MessageOutput.MsgType.Error);
@@ -1040,39 +1034,39 @@ namespace velridex.UserControls
 
             // Files are added in order. At the first bad file the rest are skipped, and files
             // already added stay in the list.
-            foreach (var s in datafiles)
+            foreach (var file in datafiles)
             {
-                var p = Path.GetExtension(s);
-                if (p == null)
+                var extension = Path.GetExtension(file);
+                if (extension == null)
                 {
-                    MessageOutput.OutputMessage(Properties.Resources.Error_gettings_file_extension_of_file__ + s, MessageOutput.MsgType.Error);
+                    MessageOutput.OutputMessage(Properties.Resources.Error_gettings_file_extension_of_file__ + file, MessageOutput.MsgType.Error);
                     return;
                 }
 
                 RunScenarioItem.RunItemType itemtype;
                 // An .xml file that fails structure validation falls through to the error branch
                 // rather than being added.
-                if ((p.ToLower().Equals(".xml")) && ValidateXMLFile(s))
+                if ((extension.ToLower().Equals(".xml")) && ValidateXMLFile(file))
                 {
                     itemtype = RunScenarioItem.RunItemType.XmlScript;
                 }
-                else if (p.ToLower().Equals(".jmx"))
+                else if (extension.ToLower().Equals(".jmx"))
                 {
                     itemtype = RunScenarioItem.RunItemType.JmxScript;
                 }
                 else
                 {
-                    MessageOutput.OutputMessage(Properties.Resources.Error_adding_file__ + s, MessageOutput.MsgType.Error);
+                    MessageOutput.OutputMessage(Properties.Resources.Error_adding_file__ + file, MessageOutput.MsgType.Error);
                     return;
                 }
 
-                if ((itemtype == RunScenarioItem.RunItemType.XmlScript) && !ProgramManager.XmlScriptHasValidFolder(s))
+                if ((itemtype == RunScenarioItem.RunItemType.XmlScript) && !ProgramManager.XmlScriptHasValidFolder(file))
                 {
-                    var directory = Path.GetDirectoryName(s);
+                    var directory = Path.GetDirectoryName(file);
                     MessageOutput.OutputMessage(Properties.Resources.Illegal_directory__ + directory + "." + Environment.NewLine + Environment.NewLine + Properties.Resources.Xml_file_must_be_in_ + System.Windows.Forms.Application.StartupPath + "\\SourceXMLs", MessageOutput.MsgType.Error);
                     return;
                 }
-                var item = new RunScenarioItem(itemtype, this, s);
+                var item = new RunScenarioItem(itemtype, this, file);
                 _runScenario.AddScenarioItem(item);
 
                 var itemvisual = new RunScenarioItemWPFControl();
