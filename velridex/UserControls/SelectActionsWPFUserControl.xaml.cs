@@ -21,20 +21,19 @@ namespace velridex.UserControls
 	{
 		private readonly IQvDocument _qvDocument;
 		private readonly ScriptDocument _document;
-		private ActionControlManager _scm;
-		private ActionControlViewManager _scvm;
+		private ActionControlManager _actionManager;
+		private ActionControlViewManager _actionViewManager;
 		public SelectActionsWPFUserControl(ScriptDocument document)
 		{
 			// All pickers are capped at int.MaxValue, so the ThreadCount-style getters can cast to
 			// int.
-			int Max_int = int.MaxValue;
 			InitializeComponent();
-			pickerThreadCount.Maximum = Max_int;
-			pickerLoopCount.Maximum = Max_int;
-			pickerDuration.Maximum = Max_int;
-			pickerRampUp.Maximum = Max_int;
-			defDeviation.Maximum = Max_int;
-			defTimer.Maximum = Max_int;
+			pickerThreadCount.Maximum = int.MaxValue;
+			pickerLoopCount.Maximum = int.MaxValue;
+			pickerDuration.Maximum = int.MaxValue;
+			pickerRampUp.Maximum = int.MaxValue;
+			defDeviation.Maximum = int.MaxValue;
+			defTimer.Maximum = int.MaxValue;
 
 			// The layout model starts empty. It is filled only by LoadDocument and cleared by
 			// OnNewOrOpen.
@@ -47,7 +46,7 @@ namespace velridex.UserControls
 			// document is written.
 			_document.SerializationBegin += _document_SerializationBegin;
 
-			// Must run before UpdateRunSettings, which walks _scm.ActionControls.
+			// Must run before UpdateRunSettings, which walks _actionManager.ActionControls.
 			AddActionSelection();
 
 			UpdateRunSettings();
@@ -66,7 +65,7 @@ namespace velridex.UserControls
                 // throw ScriptDocumentException are left out, and their errors are collected on
                 // the document instead of aborting the save.
                 document.Scenario.Clear();
-                foreach (var each in _scm.ActionControls)
+                foreach (var each in _actionManager.ActionControls)
                 {
                     try
                     {
@@ -137,18 +136,18 @@ namespace velridex.UserControls
 				return false;
 			}
 
-			bool needsSave = !(Program.ProgramManager.ScriptDocument.IsSaved);
+			bool needsSave = !Program.ProgramManager.ScriptDocument.IsSaved;
 			// A scenario whose only rows are one unselected action, or that plus a second row
 			// starting with "Timer Delay", counts as empty, so the user is not asked to save
 			// before loading another document. The second row is the one the default timer adds on
 			// its own.
-			if (needsSave && (_document.Scenario.Count == 0 && _scm.ActionControls[0].ddlActions.SelectedIndex == -1))
+			if (needsSave && (_document.Scenario.Count == 0 && _actionManager.ActionControls[0].ddlActions.SelectedIndex == -1))
 			{
-				if (_scm.ActionControls.Count == 1)
+				if (_actionManager.ActionControls.Count == 1)
 				{
 					needsSave = false;
 				}
-				else if (_scm.ActionControls.Count == 2 && (_scm.ActionControls[1].ddlActions.SelectedItem?.ToString().StartsWith("Timer Delay") == true))
+				else if (_actionManager.ActionControls.Count == 2 && (_actionManager.ActionControls[1].ddlActions.SelectedItem?.ToString().StartsWith("Timer Delay") == true))
 				{
 					needsSave = false;
 				}
@@ -190,13 +189,13 @@ namespace velridex.UserControls
 		private void AddActionSelection()
 		{
 			// Guard so the action list and its view are built once per control.
-			if (_scm != null)
+			if (_actionManager != null)
 				return;
 
-			_scm = new ActionControlManager(_qvDocument, false, null, null, null, null);
-			_scvm = new ActionControlViewManager(_scm);
+			_actionManager = new ActionControlManager(_qvDocument, false, null, null, null, null);
+			_actionViewManager = new ActionControlViewManager(_actionManager);
 
-			wrapPanel.Children.Add(_scvm.Container);
+			wrapPanel.Children.Add(_actionViewManager.Container);
 		}
 
 		public void UpdateRunSettings()
@@ -217,7 +216,7 @@ namespace velridex.UserControls
 
 				cbSaveBinaryFiles.Checked -= cbSaveBinaryFiles_Checked;
 				cbSaveBinaryFiles.Unchecked -= cbSaveBinaryFiles_Unchecked;
-				cbSaveBinaryFiles.IsChecked = (_document.Variables.DoSaveBinaryFiles);
+				cbSaveBinaryFiles.IsChecked = _document.Variables.DoSaveBinaryFiles;
 				cbSaveBinaryFiles.Checked += cbSaveBinaryFiles_Checked;
 				cbSaveBinaryFiles.Unchecked += cbSaveBinaryFiles_Unchecked;
 
@@ -264,7 +263,7 @@ namespace velridex.UserControls
 
 				cbSaveBinaryFiles.Checked -= cbSaveBinaryFiles_Checked;
 				cbSaveBinaryFiles.Unchecked -= cbSaveBinaryFiles_Unchecked;
-				cbSaveBinaryFiles.IsChecked = (_document.Variables.DoSaveBinaryFiles);
+				cbSaveBinaryFiles.IsChecked = _document.Variables.DoSaveBinaryFiles;
 				cbSaveBinaryFiles.Checked += cbSaveBinaryFiles_Checked;
 				cbSaveBinaryFiles.Unchecked += cbSaveBinaryFiles_Unchecked;
 
@@ -277,7 +276,7 @@ namespace velridex.UserControls
 			}
 			// Run settings can change action warnings, so every action control recomputes them
 			// after a reload.
-			_scm.ActionControls.ForEach((actionControl) => actionControl.SetWarnings());
+			_actionManager.ActionControls.ForEach((actionControl) => actionControl.SetWarnings());
 
 		}
 
@@ -329,7 +328,7 @@ namespace velridex.UserControls
 				cbSaveBinaryFiles.Unchecked -= cbSaveBinaryFiles_Unchecked;
 				cbSaveBinaryFiles.Visibility = Visibility.Visible;
 				cbSaveBinaryFiles.IsEnabled = true;
-				cbSaveBinaryFiles.IsChecked = (false);
+				cbSaveBinaryFiles.IsChecked = false;
 				cbSaveBinaryFiles.Checked += cbSaveBinaryFiles_Checked;
 				cbSaveBinaryFiles.Unchecked += cbSaveBinaryFiles_Unchecked;
 			}
@@ -370,7 +369,7 @@ namespace velridex.UserControls
 				cbSaveBinaryFiles.Unchecked -= cbSaveBinaryFiles_Unchecked;
 				cbSaveBinaryFiles.Visibility = Visibility.Hidden;
 				cbSaveBinaryFiles.IsEnabled = false;
-				cbSaveBinaryFiles.IsChecked = (false);
+				cbSaveBinaryFiles.IsChecked = false;
 				cbSaveBinaryFiles.Checked += cbSaveBinaryFiles_Checked;
 				cbSaveBinaryFiles.Unchecked += cbSaveBinaryFiles_Unchecked;
 			}
@@ -434,13 +433,12 @@ namespace velridex.UserControls
 		{
 			get
 			{
-				int Max_int = int.MaxValue;
 				if (pickerThreadCount.Value != null)
 				{
 					// The picker holds a decimal that can exceed int range. It is clamped to
 					// int.MaxValue before the cast, so the cast cannot overflow. A null value maps
 					// to -1.
-					return (int)(((decimal)(pickerThreadCount.Value) > Max_int) ? Max_int : pickerThreadCount.Value);
+					return (int)(pickerThreadCount.Value > int.MaxValue ? int.MaxValue : pickerThreadCount.Value);
 				}
 				return -1;
 			}
@@ -450,8 +448,6 @@ namespace velridex.UserControls
 		{
 			get
 			{
-				int Max_int = int.MaxValue;
-
 				// A checked "Infinite" box wins over whatever the picker shows, giving -1.
 				if (cbInfiniteLoopCount.IsChecked == true)
 				{
@@ -460,7 +456,7 @@ namespace velridex.UserControls
 
 				if (pickerLoopCount.Value != null)
 				{
-					return (int)(((decimal)(pickerLoopCount.Value) > Max_int) ? Max_int : pickerLoopCount.Value);
+					return (int)(pickerLoopCount.Value > int.MaxValue ? int.MaxValue : pickerLoopCount.Value);
 				}
 				return -1;
 			}
@@ -470,10 +466,9 @@ namespace velridex.UserControls
 		{
 			get
 			{
-				int Max_int = int.MaxValue;
 				if (pickerRampUp.Value != null)
 				{
-					return (int)(((decimal)(pickerRampUp.Value) > Max_int) ? Max_int : pickerRampUp.Value);
+					return (int)(pickerRampUp.Value > int.MaxValue ? int.MaxValue : pickerRampUp.Value);
 				}
 				return -1;
 			}
@@ -483,8 +478,6 @@ namespace velridex.UserControls
 		{
 			get
 			{
-				int Max_int = int.MaxValue;
-
 				if (cbInfiniteDuration.IsChecked == true)
 				{
 					return -1;
@@ -492,7 +485,7 @@ namespace velridex.UserControls
 
 				if (pickerDuration.Value != null)
 				{
-					return (int)(((decimal)(pickerDuration.Value) > Max_int) ? Max_int : pickerDuration.Value);
+					return (int)(pickerDuration.Value > int.MaxValue ? int.MaxValue : pickerDuration.Value);
 				}
 				return -1;
 			}
@@ -623,9 +616,9 @@ namespace velridex.UserControls
 			cbDefaultTimer.SelectedIndex = 0;
 
 			// A list with only its first row gets a timer row after it, at the default sheet.
-			if (_scm.ActionControls.Count == 1)
+			if (_actionManager.ActionControls.Count == 1)
 			{
-				_scm.DoAddTimer(0, _qvDocument.DefaultSheet);
+				_actionManager.DoAddTimer(0, _qvDocument.DefaultSheet);
 			}
 		}
 
@@ -660,8 +653,8 @@ namespace velridex.UserControls
 			// For the uniform timer the two values act as min and max, e.g. 30 to 35. For the
 			// Gaussian timer they are average 30 and deviation 2. The constant timer uses 30 and
 			// stores -1 as its deviation.
-			const decimal Uniform_average = 30;
-			const decimal Uniform_deviation = 35;
+			const decimal Uniform_min = 30;
+			const decimal Uniform_max = 35;
 			const decimal Gaus_average = 30;
 			const decimal Gaus_deviation = 2;
 			const decimal Const_average = 30;
@@ -682,8 +675,8 @@ namespace velridex.UserControls
 				defDeviation.Visibility = Visibility.Visible;
 				defTimerLabel.Content = "Min:";
 				defDeviationLabel.Content = "Max:";
-				defTimer.Value = Uniform_average;
-				defDeviation.Value = Uniform_deviation;
+				defTimer.Value = Uniform_min;
+				defDeviation.Value = Uniform_max;
 				// Setting Value already raises ValueChanged. Writing here as well keeps the static
 				// state in step even if the value didn't change.
 				ActionControlManager.DefaultTimer = defTimer.Value.ToString();
