@@ -652,13 +652,13 @@ namespace velridex.UserControls
 
     private void cbUseReducedDocument_CheckStateChanged_1( object sender, EventArgs e )
     {
-      var txtSender = sender as CheckBox;
-      if ( txtSender == null )
+      var chbxSender = sender as CheckBox;
+      if ( chbxSender == null )
         return;
 
-      _document.Variables.UseReducedDocumentList = txtSender.Checked;
-      txtReducedDocument.Enabled = txtSender.Checked;
-      btnBrowseReducedDocumentList.Enabled = txtSender.Checked;
+      _document.Variables.UseReducedDocumentList = chbxSender.Checked;
+      txtReducedDocument.Enabled = chbxSender.Checked;
+      btnBrowseReducedDocumentList.Enabled = chbxSender.Checked;
     }
 
     private void txtReducedDocument_TextChanged( object sender, EventArgs e )
