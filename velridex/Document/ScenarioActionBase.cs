@@ -52,8 +52,7 @@ namespace velridex.Document {
             if (this is CommentAction) {
                 try {
                     var commentProp = Properties.First(prop => prop.Key.Equals("comment"));
-                    var commentNode = xmlDocument.CreateComment((string) commentProp.Value);
-                    return commentNode;
+                    return xmlDocument.CreateComment((string) commentProp.Value);
                 }
                 catch (Exception e) {
                     Logger.Log(e, "");
@@ -67,10 +66,9 @@ namespace velridex.Document {
             if(element.Attributes != null) element.Attributes.Append(attr);
 
             foreach (var property in Properties.Where(prop => !string.IsNullOrEmpty(prop.Key))) {
-                var uiElementConfig = property;
                 // Throws when a property whose Output matches a required view element has an empty
                 // or null value.
-                if (Config.View.Elements.Where(uiElementConfig1 => uiElementConfig1.Output.Equals(uiElementConfig.Key)).Any(uiElementConfig1 => uiElementConfig1.Required && string.IsNullOrEmpty(uiElementConfig.Value?.ToString()))) {
+                if (Config.View.Elements.Where(elementConfig => elementConfig.Output.Equals(property.Key)).Any(elementConfig => elementConfig.Required && string.IsNullOrEmpty(property.Value?.ToString()))) {
                     throw new ScriptDocumentException() {
                         Errors=new List<ScriptDocumentError>() {
                             new ScriptDocumentError() {
