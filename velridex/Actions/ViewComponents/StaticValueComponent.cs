@@ -14,7 +14,7 @@ namespace velridex.Actions.ViewComponents
         private readonly UiElementConfig _config;
         public event OnValueChanged ValueChanged;
 
-        public void OnValueChanged1()
+        public void OnValueChanged()
         {
             var handler = ValueChanged;
             handler?.Invoke(this);
