@@ -192,7 +192,7 @@ namespace velridex.Actions.Configuration
                                 {
                                     var valuesNode = component.SelectSingleNode("values");
                                     if (valuesNode != null)
-                                        foreach (XmlNode valueNode in (valuesNode).ChildNodes)
+                                        foreach (XmlNode valueNode in valuesNode.ChildNodes)
                                             elementConfig.Values.Add(valueNode.InnerText);
                                 }
                             config.View.Elements.Add(elementConfig);

@@ -28,12 +28,11 @@ namespace velridex.Actions.ViewComponents
 
 		public override void Init()
 		{
-			int maximum = int.MaxValue;
 			base.Init();
 			_valueControl.ValueChanged += UpdateAction;
 			_valueControl.PreviewTextInput += VelteLin.CommonEvents.PreviewTextInput_AllowIntergersOnly;
 			_valueControl.Minimum = 0;
-			_valueControl.Maximum = maximum;
+			_valueControl.Maximum = int.MaxValue;
 			Height = 23;
 			// An empty stored value gets the configured default or 1; Minimum 0 still permits zero
 			// from input.

@@ -36,8 +36,8 @@ namespace velridex.Actions.ViewComponents
 					// A matching sheet item is preferred over adding the raw id string, so stored
 					// ids resolve to real objects.
 					IQvSheetItem objectToSelect = null;
-					if (_valueControl.Items.Cast<object>().OfType<IQvSheetItem>().Any(curItem => curItem.ObjectId.Equals(value)))
-						objectToSelect = _valueControl.Items.Cast<object>().OfType<IQvSheetItem>().First(curItem => curItem.ObjectId.Equals(value));
+					if (_valueControl.Items.OfType<IQvSheetItem>().Any(curItem => curItem.ObjectId.Equals(value)))
+						objectToSelect = _valueControl.Items.OfType<IQvSheetItem>().First(curItem => curItem.ObjectId.Equals(value));
 					if (objectToSelect != null)
 						_valueControl.SelectedItem = objectToSelect;
 					else

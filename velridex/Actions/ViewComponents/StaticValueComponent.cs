@@ -16,8 +16,7 @@ namespace velridex.Actions.ViewComponents
 
         public void OnValueChanged()
         {
-            var handler = ValueChanged;
-            handler?.Invoke(this);
+            ValueChanged?.Invoke(this);
         }
 
         public string Output => _config.Output;
@@ -45,10 +44,10 @@ namespace velridex.Actions.ViewComponents
             _action.Properties[_config.Output] = Value;
         }
 
-        public bool Visible { get => false; set { _ = value; } }
+        public bool Visible { get => false; set { } }
         /// <summary>
         /// Assignments are ignored, so the value can only come from configuration.
         /// </summary>
-        public string Value { get => _config.Values[0]; set { _ = value; } }
+        public string Value { get => _config.Values[0]; set { } }
     }
 }

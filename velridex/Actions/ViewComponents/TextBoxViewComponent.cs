@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Windows.Controls;
 using System.Windows.Input;
 using velridex.Actions.Configuration;
@@ -46,7 +45,7 @@ namespace velridex.Actions.ViewComponents
 			if (valuesExist && Value == "")
 			{
 				_valueControl.Text = _config.Values[0];
-				Value = _config.Values[0].ToString(CultureInfo.InvariantCulture);
+				Value = _config.Values[0];
 			}
 			// Stores the current text before TextChanged is hooked, so the property exists even if
 			// the user never edits.

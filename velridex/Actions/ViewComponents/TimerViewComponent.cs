@@ -21,9 +21,8 @@ namespace velridex.Actions.ViewComponents
 		/// </summary>
 		void WPFTimerViewComponent_Loaded(object sender, RoutedEventArgs e)
 		{
-			int maximum = int.MaxValue;
 			MinimumValue = 1;
-			_valueControl.Maximum = maximum;
+			_valueControl.Maximum = int.MaxValue;
 			Margin = new Thickness(0, 0, 0, 4);
 			Height = 23;
 			_valueControl.SelectAllOnGotFocus = true;
