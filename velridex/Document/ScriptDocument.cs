@@ -490,8 +490,8 @@ namespace velridex.Document {
                                 return changeSheetAction;
                             }
                         } 
-                        var impl = action.Children[i] as IChangeSheetScenarioAction;
-                        if (impl != null) return impl;
+                        var changeSheetChild = action.Children[i] as IChangeSheetScenarioAction;
+                        if (changeSheetChild != null) return changeSheetChild;
                     }
                 }
             }

@@ -66,8 +66,8 @@ namespace velridex.Document {
         /// </summary>
         public XmlNode ToXML(XmlDocument xmlDoc) {
             var element = xmlDoc.CreateElement("variables");
-            var header = Authentication == AuthenticationType.Header || Authentication == AuthenticationType.NTLM;
-            AddSet(element, "HEADERFILE", header ? HeaderFile : "").AddAttributeWithValue("headers", header ? Headers ?? "" : "");
+            var writeHeaders = Authentication == AuthenticationType.Header || Authentication == AuthenticationType.NTLM;
+            AddSet(element, "HEADERFILE", writeHeaders ? HeaderFile : "").AddAttributeWithValue("headers", writeHeaders ? Headers ?? "" : "");
             AddSet(element, "BASICAUTHENTICATION", BasicAuthenticationFile).AddAttributeWithValue("usebasicauth", Flag(Authentication == AuthenticationType.Anonymous));
             AddSet(element, "USESECTIONACCESS", SectionAccessFile).AddAttributeWithValue("sectionaccess", Flag(UseSectionAccess));
             AddSet(element, "USEREDUCEDDOCS", ReducedDocumentListFile).AddAttributeWithValue("usereduced", Flag(UseReducedDocumentList));

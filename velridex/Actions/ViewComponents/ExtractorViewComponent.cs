@@ -45,8 +45,8 @@ namespace velridex.Actions.ViewComponents
 			_valueControl.Items.Clear();
 			// Sorts the shared configuration list in place.
 			SelectionValues.Sort();
-			foreach (string str in SelectionValues)
-				_valueControl.Items.Add(str);
+			foreach (string selectionValue in SelectionValues)
+				_valueControl.Items.Add(selectionValue);
 
 			if (selected != null)
 			{

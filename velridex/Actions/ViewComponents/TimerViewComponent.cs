@@ -19,7 +19,7 @@ namespace velridex.Actions.ViewComponents
 		/// Bounds and the default are applied on Loaded, after Init, so a stored value below 1 is
 		/// clamped only once the control loads.
 		/// </summary>
-		void WPFTimerViewComponent_Loaded(object sender, RoutedEventArgs e)
+		void TimerViewComponent_Loaded(object sender, RoutedEventArgs e)
 		{
 			MinimumValue = 1;
 			_valueControl.Maximum = int.MaxValue;
@@ -42,7 +42,7 @@ namespace velridex.Actions.ViewComponents
 		public TimerViewComponent(IScenarioAction wrappedModel, UiElementConfig config)
 			: base(wrappedModel, config)
 		{
-			Loaded += WPFTimerViewComponent_Loaded;
+			Loaded += TimerViewComponent_Loaded;
 		}
 
 		public override void Init()
