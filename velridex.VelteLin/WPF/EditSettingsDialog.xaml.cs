@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media.Imaging;
-using velridex.VelteLin.Properties;
 
 namespace velridex.VelteLin.WPF
 {
@@ -54,15 +53,15 @@ namespace velridex.VelteLin.WPF
             if (varNodes == null) return true;
 
             // Stops at the first invalid node, so only one error is reported at a time.
-            foreach (var node in varNodes)
+            foreach (System.Xml.XmlNode node in varNodes)
             {
-                if (((System.Xml.XmlNode)node).Attributes == null)
+                if (node.Attributes == null)
                 {
                     errorMsg = string.Format("Node missing attributes: {0}", node);
                     return false;
                 }
 
-                if (((System.Xml.XmlNode)node).Attributes["name"] == null)
+                if (node.Attributes["name"] == null)
                 {
                     errorMsg = string.Format("Node missing name attribute: {0}", node);
                     return false;
@@ -70,12 +69,12 @@ namespace velridex.VelteLin.WPF
 
                 try
                 {
-                    if (!GuiSettings.ValidateSpecificSetting(((System.Xml.XmlNode) node).Attributes["name"].Value,
-                        ((System.Xml.XmlNode) node).InnerText, out errorMsg)) return false;
+                    if (!GuiSettings.ValidateSpecificSetting(node.Attributes["name"].Value,
+                        node.InnerText, out errorMsg)) return false;
                 }
                 catch (System.Exception ex)
                 {
-                    errorMsg = $"Error validating value of setting {((System.Xml.XmlNode)node).Attributes["name"].Value}. Exception: {ex.Message}";
+                    errorMsg = $"Error validating value of setting {node.Attributes["name"].Value}. Exception: {ex.Message}";
                     return false;
                 }
             }
