@@ -101,13 +101,13 @@ namespace velridex.VelteLin
 
                 if (property == null)
                 {
-                    Logger.Log(string.Format(Properties.Resources.ERROR__DragAndDropNoTextProperty, (object)sender));
+                    Logger.Log(string.Format(Properties.Resources.ERROR__DragAndDropNoTextProperty, sender));
                     return;
                 }
             }
             catch
             {
-                Logger.Log(string.Format(Properties.Resources.ERROR__DragAndDropNoTextProperty, (object)sender));
+                Logger.Log(string.Format(Properties.Resources.ERROR__DragAndDropNoTextProperty, sender));
                 return;
             }
 
