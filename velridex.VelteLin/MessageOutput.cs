@@ -82,8 +82,7 @@ namespace velridex.VelteLin
             if (!IsConsoleOutput)
             {
                 var res = MessageBox.Show(msg, caption, buttons, icon);
-                bool ret = buttons == MessageBoxButtons.YesNo ? res == DialogResult.Yes : res == DialogResult.OK;
-                return ret;
+                return buttons == MessageBoxButtons.YesNo ? res == DialogResult.Yes : res == DialogResult.OK;
             }
 
             // Silent only mutes console output; message boxes ignore it.
