@@ -13,10 +13,9 @@ namespace velridex.VelteLin
         public static bool PrettyPrintAndConvertToString(this string xmlString, out string resultAsString)
 
         {
-            var xmlAsString = xmlString;
             resultAsString = xmlString;
 
-            if (!string.IsNullOrWhiteSpace(xmlAsString))
+            if (!string.IsNullOrWhiteSpace(xmlString))
             {
 
                 MemoryStream ms = new MemoryStream();
@@ -38,8 +37,7 @@ namespace velridex.VelteLin
                     writer.Flush();
                     ms.Flush();
                     ms.Position = 0;
-                    xmlAsString = new StreamReader(ms).ReadToEnd();
-                    resultAsString = xmlAsString;
+                    resultAsString = new StreamReader(ms).ReadToEnd();
 
                 }
                 catch (XmlException ex)
