@@ -29,13 +29,13 @@ namespace velridex.VelteLin
 
             RegistryKey regRoot = Registry.ClassesRoot;
 
-            RegistryKey regApp = null;
+            RegistryKey extensionKey = null;
             string registeredApp;
             try
             {
-                regApp = regRoot.OpenSubKey(fileExtension);
+                extensionKey = regRoot.OpenSubKey(fileExtension);
 
-                if (regApp == null)
+                if (extensionKey == null)
                 {
                     errorMsg = "No registered program for extension: " + fileExtension;
                     Logger.Log("GetRegisteredApplicationClass::GetRegisteredApplication: " + errorMsg);
@@ -44,24 +44,24 @@ namespace velridex.VelteLin
 
                 // A key with no default value makes GetValue return null, and ToString then
                 // throws; the catch below closes the key and turns that into a false result.
-                registeredApp = regApp.GetValue(null).ToString();
+                registeredApp = extensionKey.GetValue(null).ToString();
 
-                regApp.Close();
+                extensionKey.Close();
             }
             catch (Exception ex)
             {
-                regApp?.Close();
+                extensionKey?.Close();
                 errorMsg = "Getting default program failed: " + Environment.NewLine + "Exception: " + ex.Message;
                 Logger.Log(ex, "GetRegisteredApplicationClass::GetRegisteredApplication");
                 return false;
             }
 
-            RegistryKey regvalsubKey = null;
+            RegistryKey commandKey = null;
             try
             {
                 // The ProgID read above names the key that holds the open command.
-                regvalsubKey = regRoot.OpenSubKey(registeredApp + "\\shell\\open\\command");
-                if (regvalsubKey == null)
+                commandKey = regRoot.OpenSubKey(registeredApp + "\\shell\\open\\command");
+                if (commandKey == null)
                 {
                     errorMsg = "No open cmd for extension: " + fileExtension;
                     Logger.Log("GetRegisteredApplicationClass::GetRegisteredApplication: " + errorMsg);
@@ -70,13 +70,13 @@ namespace velridex.VelteLin
 
                 // The value is the full command line as stored, placeholders included, not just an
                 // executable path.
-                defaultApp = regvalsubKey.GetValue(null).ToString();
+                defaultApp = commandKey.GetValue(null).ToString();
 
-                regvalsubKey.Close();
+                commandKey.Close();
             }
             catch (Exception ex)
             {
-                regvalsubKey?.Close();
+                commandKey?.Close();
                 errorMsg = "Getting default program failed: " + Environment.NewLine + "Exception: " + ex.Message;
 
                 Logger.Log(ex, "GetRegisteredApplicationClass::GetRegisteredApplication");
