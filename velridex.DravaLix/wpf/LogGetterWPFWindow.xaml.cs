@@ -1376,7 +1376,7 @@ namespace velridex.DravaLix.wpf
       OnLogFileDrop(LogGetter.LogFileType.ServerLogs, e);
     }
 
-    private void TxtOutputPath_OnPreviewDrop(object sender, DragEventArgs e)
+    private void TxtWebserver_OnPreviewDrop(object sender, DragEventArgs e)
     {
       CommonEvents.txtCopyHostFromFirstDrop_Drop(sender, e);
     }

@@ -36,7 +36,7 @@ namespace velridex.DravaLix.wpf
             _removeEntry = null;
         }
 
-        private void btnRemoveQvs_Click(object sender, RoutedEventArgs e)
+        private void btnRemoveEntry_Click(object sender, RoutedEventArgs e)
         {
             // The handler is required here: unlike the log item, a null removeEntry throws when
             // the button is clicked.
