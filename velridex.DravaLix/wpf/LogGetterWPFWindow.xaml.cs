@@ -30,15 +30,15 @@ namespace velridex.DravaLix.wpf
     private bool _fetchingLogFiles;
     /// <summary>
     /// Setting this property enables or disables every input control before it stores the flag.
-    /// Collection threads finish off the UI thread, and IsFetching marshals each change through the
-    /// dispatcher, so the property can be set from any thread.
+    /// Collection threads finish off the UI thread, and LockControlsWhileFetching marshals each change
+    /// through the dispatcher, so the property can be set from any thread.
     /// </summary>
     private bool FetchingLogFiles
     {
       get => _fetchingLogFiles;
       set
       {
-        IsFetching(value);
+        LockControlsWhileFetching(value);
         _fetchingLogFiles = value;
       }
     }
@@ -175,7 +175,7 @@ namespace velridex.DravaLix.wpf
       _logGetter.Status("AutoChain: Chain finished OK.");
     }
 
-    private void IsFetching(bool fetching)
+    private void LockControlsWhileFetching(bool fetching)
     {
       // Disable Collection time from box if fetching
       SetUIElementEnabled(dtCollectFrom, !fetching);
