@@ -913,36 +913,36 @@ namespace velridex.DravaLix.wpf
       {
         // Files already shown, matched by full path, are skipped, so refreshing repeatedly never
         // adds duplicates.
-        foreach (var file in _logGetter.EventLogFiles.Where(file => !stackPanelEventLogs.Children.OfType<LogGetterWPFWindowLogItem>().Any(item => item.ConnectedFile.FullName.Equals(file.FullName))).Select(file => new LogGetterWPFWindowLogItem(file, LogGetter.LogFileType.EventLogs, RemoveLogItem, ReGetLogFile)))
+        foreach (var logItem in _logGetter.EventLogFiles.Where(file => !stackPanelEventLogs.Children.OfType<LogGetterWPFWindowLogItem>().Any(item => item.ConnectedFile.FullName.Equals(file.FullName))).Select(file => new LogGetterWPFWindowLogItem(file, LogGetter.LogFileType.EventLogs, RemoveLogItem, ReGetLogFile)))
         {
-          stackPanelEventLogs.Children.Add(file);
+          stackPanelEventLogs.Children.Add(logItem);
         }
       }
       AdjustWarningLabel(stackPanelEventLogs);
 
       if (_logGetter.SessionLogFiles != null)
       {
-        foreach (var file in _logGetter.SessionLogFiles.Where(file => !stackPanelSessionLogs.Children.OfType<LogGetterWPFWindowLogItem>().Any(item => item.ConnectedFile.FullName.Equals(file.FullName))).Select(file => new LogGetterWPFWindowLogItem(file, LogGetter.LogFileType.SessionLogs, RemoveLogItem, ReGetLogFile)))
+        foreach (var logItem in _logGetter.SessionLogFiles.Where(file => !stackPanelSessionLogs.Children.OfType<LogGetterWPFWindowLogItem>().Any(item => item.ConnectedFile.FullName.Equals(file.FullName))).Select(file => new LogGetterWPFWindowLogItem(file, LogGetter.LogFileType.SessionLogs, RemoveLogItem, ReGetLogFile)))
         {
-          stackPanelSessionLogs.Children.Add(file);
+          stackPanelSessionLogs.Children.Add(logItem);
         }
       }
       AdjustWarningLabel(stackPanelSessionLogs);
 
       if (_logGetter.JMeterLogFiles != null)
       {
-        foreach (var file in _logGetter.JMeterLogFiles.Where(file => !stackPanelJMeterLogs.Children.OfType<LogGetterWPFWindowLogItem>().Any(item => item.ConnectedFile.FullName.Equals(file.FullName))).Select(file => new LogGetterWPFWindowLogItem(file, LogGetter.LogFileType.JMeterLogs, RemoveLogItem, ReGetLogFile)))
+        foreach (var logItem in _logGetter.JMeterLogFiles.Where(file => !stackPanelJMeterLogs.Children.OfType<LogGetterWPFWindowLogItem>().Any(item => item.ConnectedFile.FullName.Equals(file.FullName))).Select(file => new LogGetterWPFWindowLogItem(file, LogGetter.LogFileType.JMeterLogs, RemoveLogItem, ReGetLogFile)))
         {
-          stackPanelJMeterLogs.Children.Add(file);
+          stackPanelJMeterLogs.Children.Add(logItem);
         }
       }
       AdjustWarningLabel(stackPanelJMeterLogs);
 
       if (_logGetter.ServerLogFiles != null)
       {
-        foreach (var file in _logGetter.ServerLogFiles.Where(file => !stackPanelServerLogs.Children.OfType<LogGetterWPFWindowLogItem>().Any(item => item.ConnectedFile.FullName.Equals(file.FullName))).Select(file => new LogGetterWPFWindowLogItem(file, LogGetter.LogFileType.ServerLogs, RemoveLogItem, ReGetLogFile)))
+        foreach (var logItem in _logGetter.ServerLogFiles.Where(file => !stackPanelServerLogs.Children.OfType<LogGetterWPFWindowLogItem>().Any(item => item.ConnectedFile.FullName.Equals(file.FullName))).Select(file => new LogGetterWPFWindowLogItem(file, LogGetter.LogFileType.ServerLogs, RemoveLogItem, ReGetLogFile)))
         {
-          stackPanelServerLogs.Children.Add(file);
+          stackPanelServerLogs.Children.Add(logItem);
         }
       }
       AdjustWarningLabel(stackPanelServerLogs);
