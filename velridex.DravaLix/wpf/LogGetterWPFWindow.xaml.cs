@@ -952,7 +952,7 @@ namespace velridex.DravaLix.wpf
     {
       foreach (var qvsLogPath in _qvsLogPathCollection)
       {
-        ScanLogPath((string)qvsLogPath.Id);
+        ScanLogPath(qvsLogPath.Id);
       }
     }
 
