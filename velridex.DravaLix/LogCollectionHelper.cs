@@ -46,9 +46,9 @@ namespace velridex.DravaLix {
 				// Needs the Remote Registry service on the target; any failure is reported and
 				// yields null.
 				using(RegistryKey rkHKLM = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, machineName)) {
-					using (RegistryKey rkCommon12X64 = rkHKLM.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders")){
-						if (rkCommon12X64 != null) {
-							folderPath = (string)rkCommon12X64.GetValue("Common AppData");
+					using (RegistryKey rkCommonX64 = rkHKLM.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders")){
+						if (rkCommonX64 != null) {
+							folderPath = (string)rkCommonX64.GetValue("Common AppData");
 						}
 					}
 
