@@ -8,7 +8,7 @@ namespace velridex.DravaLix {
 	/// </summary>
 	public sealed class DirectoryPathProvider {
 		/// <summary>
-		/// the folderTextPattern that a user has to enter before the autocomplete kicks in
+		/// the number of characters that a user has to enter before the autocomplete kicks in
 		/// </summary>
 		private const int AUTOCOMPLETE_AFTER = 3;
 
