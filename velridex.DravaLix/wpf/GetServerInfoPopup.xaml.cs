@@ -36,15 +36,15 @@ namespace velridex.DravaLix.wpf
         {
             // Use the FolderBrowserDialog to select a folder.
             string folder = null;
-            using (var svDialog = new System.Windows.Forms.FolderBrowserDialog())
+            using (var dialog = new System.Windows.Forms.FolderBrowserDialog())
             {
-                var fi = new DirectoryInfo(System.Windows.Forms.Application.StartupPath);
+                var startupFolder = new DirectoryInfo(System.Windows.Forms.Application.StartupPath);
                 // Starts the dialog in an "Analyzer" folder beside the application folder; at a
                 // drive root Parent is null and the path is left empty.
-                svDialog.SelectedPath = fi.Parent != null ? fi.Parent.FullName + @"\Analyzer" : "";
-                if (svDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                dialog.SelectedPath = startupFolder.Parent != null ? startupFolder.Parent.FullName + @"\Analyzer" : "";
+                if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    folder = svDialog.SelectedPath;
+                    folder = dialog.SelectedPath;
                 }
             }
             // A cancelled dialog leaves the current text untouched.
