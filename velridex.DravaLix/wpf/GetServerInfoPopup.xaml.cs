@@ -66,11 +66,10 @@ namespace velridex.DravaLix.wpf
 
             try
             {
-                var host = hostname;
-                host = "http://" + host.Replace("http://", "").Replace("https://", "");
+                var host = "http://" + hostname.Replace("http://", "").Replace("https://", "");
                 // A name Uri cannot parse throws UriFormatException, which the catch below reports
                 // before any server contact is made.
-                hostname = new Uri((host)).Host;
+                hostname = new Uri(host).Host;
             }
             catch (Exception exception)
             {
