@@ -172,8 +172,8 @@ namespace velridex.DravaLix {
 				// case leaves the variable null. Names are compared case-insensitively after
 				// trimming the stored value.
 				existingDetailsForcurrentServerInfo = existingXElement.Elements("Details").First(details => {
-					XElement tmpElement = details.Element("ServerName");
-					return tmpElement != null && tmpElement.Value.Trim().ToLowerInvariant().Equals(MachineName.ToLowerInvariant());
+					XElement serverName = details.Element("ServerName");
+					return serverName != null && serverName.Value.Trim().ToLowerInvariant().Equals(MachineName.ToLowerInvariant());
 				});
 			}
 			catch (ArgumentException) { }
