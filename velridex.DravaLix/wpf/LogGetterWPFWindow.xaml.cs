@@ -981,7 +981,7 @@ namespace velridex.DravaLix.wpf
         // included; the .txt and .log lists are merged with Union, so a file matched by both
         // patterns appears once. The comparison is made in UTC on both sides, so a local time set
         // in the pickers still lines up with the file system timestamps.
-        var files = filesTxt.Union(filesLog).Select(fi => new { fi, modifiedAfterStart = DateTime.Compare(fi.LastWriteTimeUtc, _start.ToUniversalTime()) >= 0 }).Select(e => new { e, modifiedBeforeEnd = DateTime.Compare(e.fi.LastWriteTimeUtc, _end.ToUniversalTime()) <= 0 }).Where(e => e.e.modifiedAfterStart && e.modifiedBeforeEnd).Select(e => e.e.fi).ToList();
+        var files = filesTxt.Union(filesLog).Where(fi => DateTime.Compare(fi.LastWriteTimeUtc, _start.ToUniversalTime()) >= 0 && DateTime.Compare(fi.LastWriteTimeUtc, _end.ToUniversalTime()) <= 0).ToList();
 
         // The lowercase prefix test makes the match case-insensitive, so "Sessions_x.log" and
         // "SESSIONS_x.txt" both land here. Any file that starts with neither prefix is dropped,
@@ -995,7 +995,7 @@ namespace velridex.DravaLix.wpf
         _logGetter.Status("Getting Server log list(" + logpath + ")...");
         // Every .csv under the log path, in any subfolder, is treated as a server log when its
         // last write time falls inside the same inclusive window. Its name is not checked.
-        var serverLogs = new Collection<FileInfo>(path.GetFiles("*.csv", SearchOption.AllDirectories).ToList().Select(fi => new { fi, modifiedAfterStart = DateTime.Compare(fi.LastWriteTimeUtc, _start.ToUniversalTime()) >= 0 }).Select(e => new { e, modifiedBeforeEnd = DateTime.Compare(e.fi.LastWriteTimeUtc, _end.ToUniversalTime()) <= 0 }).Where(e => e.e.modifiedAfterStart && e.modifiedBeforeEnd).Select(e => e.e.fi).ToList());
+        var serverLogs = new Collection<FileInfo>(path.GetFiles("*.csv", SearchOption.AllDirectories).Where(fi => DateTime.Compare(fi.LastWriteTimeUtc, _start.ToUniversalTime()) >= 0 && DateTime.Compare(fi.LastWriteTimeUtc, _end.ToUniversalTime()) <= 0).ToList());
         _logGetter.Status($"ServerLogs found: {serverLogs.Count} items.");
 
         // The three lists go to the log getter, which gathers them; the panels only show them
@@ -1275,11 +1275,9 @@ namespace velridex.DravaLix.wpf
       }
 
       var jmeterLogs = new Collection<FileInfo>(
-        path.GetFiles("*.txt", SearchOption.AllDirectories).ToList()
-          .Select(fi => new { fi, modifiedAfterStart = DateTime.Compare(fi.LastWriteTimeUtc, _start.ToUniversalTime()) >= 0 })
-          .Select(e1 => new { e1, modifiedBeforeEnd = DateTime.Compare(e1.fi.LastWriteTimeUtc, _end.ToUniversalTime()) <= 0 })
-          .Where(e1 => e1.e1.modifiedAfterStart && e1.modifiedBeforeEnd)
-          .Select(e1 => e1.e1.fi)
+        path.GetFiles("*.txt", SearchOption.AllDirectories)
+          .Where(fi => DateTime.Compare(fi.LastWriteTimeUtc, _start.ToUniversalTime()) >= 0
+                       && DateTime.Compare(fi.LastWriteTimeUtc, _end.ToUniversalTime()) <= 0)
           .ToList());
 
       _logGetter.Status($"JMeterLogs found: {jmeterLogs.Count} items.");
