@@ -287,11 +287,11 @@ namespace velridex.DravaLix.wpf
 
     private static string CreateUniqueOutputFolderName()
     {
-      var startupPath = new DirectoryInfo(System.Windows.Forms.Application.StartupPath).Parent;
-      if (startupPath == null) return "";
+      var startupParent = new DirectoryInfo(System.Windows.Forms.Application.StartupPath).Parent;
+      if (startupParent == null) return "";
       // The name is LogFileFolderStructure's unique folder name (user name and local time to the
-      // second, e.g. "bob-2024-02-03_090507") under Analyzer beside the startup folder's parent.
-      return startupPath.FullName + @"\Analyzer\" + LogFileFolderStructure.CreateUniqueFolderName();
+      // second, e.g. "bob-2024-02-03_090507") under Analyzer in the startup folder's parent.
+      return startupParent.FullName + @"\Analyzer\" + LogFileFolderStructure.CreateUniqueFolderName();
     }
 
     /// <summary>
@@ -1204,8 +1204,8 @@ namespace velridex.DravaLix.wpf
       string folderName = null;
       using (var dialog = new System.Windows.Forms.FolderBrowserDialog())
       {
-        var startupPath = new DirectoryInfo(System.Windows.Forms.Application.StartupPath).Parent;
-        dialog.SelectedPath = startupPath != null ? startupPath.FullName + @"\Analyzer" : "";
+        var startupParent = new DirectoryInfo(System.Windows.Forms.Application.StartupPath).Parent;
+        dialog.SelectedPath = startupParent != null ? startupParent.FullName + @"\Analyzer" : "";
 
         // show it from a specific directory instead     
         if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
@@ -1265,9 +1265,9 @@ namespace velridex.DravaLix.wpf
 
       _logGetter.Status("Scan for JMeter log files started...");
 
-      var startupPath = new DirectoryInfo(System.Windows.Forms.Application.StartupPath).Parent;
+      var startupParent = new DirectoryInfo(System.Windows.Forms.Application.StartupPath).Parent;
       // An empty path here makes DirectoryInfo throw, which is not caught in this handler.
-      var path = new DirectoryInfo(startupPath != null ? startupPath.FullName + @"\Analyzer\JMeterExecutions" : "");
+      var path = new DirectoryInfo(startupParent != null ? startupParent.FullName + @"\Analyzer\JMeterExecutions" : "");
       if (!path.Exists)
       {
         _logGetter.Status("Failed to find JMeter executions folder!");
