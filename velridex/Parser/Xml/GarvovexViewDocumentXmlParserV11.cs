@@ -110,21 +110,21 @@ namespace velridex.Parser.Xml
             node.Type = type;
             if (!string.IsNullOrEmpty(node.Type) && node.Type.ToLower().Equals("graph"))
             {
-                var node1 = node as IQvSheetItem;
-                if (node1 != null) node1.GraphMode = Document.impl.GraphMode.Normal;
+                var sheetItem = node as IQvSheetItem;
+                if (sheetItem != null) sheetItem.GraphMode = Document.impl.GraphMode.Normal;
                 var graphModeNode = xDoc.SelectSingleNode("//GraphMode");
                 if (graphModeNode != null)
                 {
                     if (graphModeNode.InnerText.Equals("GRAPH_MODE_PIVOTTABLE"))
                     {
-                        if (node1 != null) node1.GraphMode = Document.impl.GraphMode.Pivottable;
+                        if (sheetItem != null) sheetItem.GraphMode = Document.impl.GraphMode.Pivottable;
                     }
                     else if (graphModeNode.InnerText.Equals("GRAPH_MODE_STRAIGHTTABLE"))
                     {
-                        if (node1 != null)
+                        if (sheetItem != null)
                         {
-                            node1.Type = "StraightTable";
-                            node1.GraphMode = Document.impl.GraphMode.Straighttable;
+                            sheetItem.Type = "StraightTable";
+                            sheetItem.GraphMode = Document.impl.GraphMode.Straighttable;
                         }
                     }
                 }

@@ -131,25 +131,25 @@ namespace velridex.Parser.Xml
             node.Type = type;
             if (!string.IsNullOrEmpty(node.Type) && node.Type.ToLower().Equals("graph"))
             {
-                var node1 = node as IQvSheetItem;
+                var sheetItem = node as IQvSheetItem;
                 // Normal is the default mode. It is changed only when GraphMode names a pivot or
                 // straight table.
-                if (node1 != null) node1.GraphMode = Document.impl.GraphMode.Normal;
+                if (sheetItem != null) sheetItem.GraphMode = Document.impl.GraphMode.Normal;
                 var graphModeNode = objXDoc.SelectSingleNode("//GraphMode");
                 if (graphModeNode != null)
                 {
                     if (graphModeNode.InnerText.Equals("GRAPH_MODE_PIVOTTABLE"))
                     {
-                        if (node1 != null) node1.GraphMode = Document.impl.GraphMode.Pivottable;
+                        if (sheetItem != null) sheetItem.GraphMode = Document.impl.GraphMode.Pivottable;
                     }
                     else if (graphModeNode.InnerText.Equals("GRAPH_MODE_STRAIGHTTABLE"))
                     {
-                        if (node1 != null)
+                        if (sheetItem != null)
                         {
                             // Straight tables are retyped, so the later checks test for both
                             // "graph" and "straighttable".
-                            node1.Type = "StraightTable";
-                            node1.GraphMode = Document.impl.GraphMode.Straighttable;
+                            sheetItem.Type = "StraightTable";
+                            sheetItem.GraphMode = Document.impl.GraphMode.Straighttable;
                         }
                     }
                 }
