@@ -59,26 +59,25 @@ namespace velridex.Parser.Xml
                     
                     try
                     {
-                        var node1 = node;
-                        var nodes1 = node1.SelectNodes(
+                        var objectNodes = node.SelectNodes(
                         
-                            "//PrjSheetProperties[SheetId='" + node1.InnerText +
+                            "//PrjSheetProperties[SheetId='" + node.InnerText +
                                 "']/ChildObjects/PrjFrameParentDef//ObjectId"
                             
                             );
-                        if (nodes1 != null)
+                        if (objectNodes != null)
                         {
                             // Objects with no definition file, and objects that are not
                             // QvSheetItem, are skipped by the null filter.
-                            foreach (var rObj in nodes1.Cast<XmlNode>()
+                            foreach (var sheetItem in objectNodes.Cast<XmlNode>()
                                 .Select(
                                     objectNode =>
                                         GetNodeProperties(new QvSheetItem(objectNode.InnerText.Replace("Document\\", "")), sheet) as
                                             QvSheetItem)
                                 .Where(obj => obj != null))
                             {
-                                rObj.ParentSheet = sheet;
-                                sheet.Children.Add(rObj);
+                                sheetItem.ParentSheet = sheet;
+                                sheet.Children.Add(sheetItem);
                             }
                         }
                     }

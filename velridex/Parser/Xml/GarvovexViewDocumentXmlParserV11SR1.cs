@@ -62,11 +62,10 @@ namespace velridex.Parser.Xml
                 }
                 try
                 {
-                    var parentSheetIdNode = sheetIdNode;
-                    var nodes = parentSheetIdNode.SelectNodes(
+                    var nodes = sheetIdNode.SelectNodes(
                         string.Format(
                             "//PrjSheetProperties[SheetId='{0}']/ChildObjects/PrjFrameParentDef//ObjectId",
-                            parentSheetIdNode.InnerText));
+                            sheetIdNode.InnerText));
                     // Continue skips only the child objects. The sheet itself has already been
                     // added above.
                     if (nodes == null) continue;
