@@ -186,8 +186,8 @@ namespace velridex.Parser.Xml
                 }
             }
 
-            var ttype = node.Type.ToLower();
-            if (ttype.Equals("graph") || ttype.Equals("straighttable"))
+            var lowerType = node.Type.ToLower();
+            if (lowerType.Equals("graph") || lowerType.Equals("straighttable"))
             {
                 //Check for
                 //	<!ELEMENT ExpressionData (Enabled?, ExpressionId, ExpressionColor?, ExpressionColorMode?,
@@ -216,7 +216,7 @@ namespace velridex.Parser.Xml
                 {
                     var obj = new QvSheetItem(node.ObjectId)
                     {
-                        Type = ttype + "CyclicObject",
+                        Type = lowerType + "CyclicObject",
                         Name = node.Name,
                         ParentSheet = sheet
                     };
@@ -228,35 +228,35 @@ namespace velridex.Parser.Xml
             {
                 // Recursion adds each descendant flat to the sheet, so container members appear
                 // alongside sheet objects. A cycle of ids would recurse without end.
-                foreach (var childNode in childNodes.Cast<XmlNode>()
+                foreach (var childItem in childNodes.Cast<XmlNode>()
                     .Select(childNode => ParseObject(new QvSheetItem(childNode.InnerText.Replace("Document\\", "")), sheet) as QvSheetItem)
                     .Where(obj => obj != null))
                 {
                     if (sheet == null || sheet.Children == null) Logger.Log("sdfdsfd");
-                    childNode.ParentSheet = sheet;
-                    sheet.Children.Add(childNode);
+                    childItem.ParentSheet = sheet;
+                    sheet.Children.Add(childItem);
                 }
             }
             return node;
         }
 
-        private string FixTranslation(string str)
+        private string FixTranslation(string text)
         {
-            if (str.StartsWith("=Minstring"))
+            if (text.StartsWith("=Minstring"))
             {
                 try
                 {
-                    var s = str;
+                    var s = text;
                     s = s.Substring(s.IndexOf("'", StringComparison.Ordinal) + 1);
                     s = s.Substring(0, s.IndexOf("'", StringComparison.Ordinal));
-                    str = s;
+                    text = s;
                 }
                 catch (Exception exc)
                 {
                     Logger.Log(exc, "");
                 }
             }
-            return str;
+            return text;
         }
     }
 }

@@ -157,8 +157,8 @@ namespace velridex.Parser.Xml
                 }
             }
 
-            var ttype = node.Type.ToLower();
-            if (ttype.Equals("graph") || ttype.Equals("straighttable"))
+            var lowerType = node.Type.ToLower();
+            if (lowerType.Equals("graph") || lowerType.Equals("straighttable"))
             {
                 //Check for
                 //	<!ELEMENT ExpressionData (Enabled?, ExpressionId, ExpressionColor?, ExpressionColorMode?,
@@ -185,7 +185,7 @@ namespace velridex.Parser.Xml
                     xDoc.SelectSingleNode("/GraphProperties/Dimensions/ChartDimensionDataDef/PseudoDef[PseudoType='IS_CYCLIC_GROUP']");
                 if ((cyclicNode != null) || (cyclicPseudoTypeNode != null))
                 {
-                    var obj = new QvSheetItem(node.ObjectId) { Type = ttype + "CyclicObject", Name = node.Name, ParentSheet = sheet };
+                    var obj = new QvSheetItem(node.ObjectId) { Type = lowerType + "CyclicObject", Name = node.Name, ParentSheet = sheet };
                     sheet.Children.Add(obj);
                 }
             }
@@ -223,23 +223,23 @@ namespace velridex.Parser.Xml
             return sheet;
         }
 
-        private string FixTranslation(string str)
+        private string FixTranslation(string text)
         {
-            if (str.StartsWith("=Minstring"))
+            if (text.StartsWith("=Minstring"))
             {
                 try
                 {
-                    var s = str;
+                    var s = text;
                     s = s.Substring(s.IndexOf("'", StringComparison.Ordinal) + 1);
                     s = s.Substring(0, s.IndexOf("'", StringComparison.Ordinal));
-                    str = s;
+                    text = s;
                 }
                 catch (System.Exception exc)
                 {
                     Logger.Log(exc, "");
                 }
             }
-            return str;
+            return text;
         }
     }
 }

@@ -188,8 +188,8 @@ namespace velridex.Parser.Xml
                 }
             }
 
-            var ttype = node.Type.ToLower();
-            if (ttype.Equals("graph") || ttype.Equals("straighttable"))
+            var lowerType = node.Type.ToLower();
+            if (lowerType.Equals("graph") || lowerType.Equals("straighttable"))
             {
                 //Check for
                 //	<!ELEMENT ExpressionData (Enabled?, ExpressionId, ExpressionColor?, ExpressionColorMode?,
@@ -216,7 +216,7 @@ namespace velridex.Parser.Xml
                 {
                     // The type is built from the lowercased type, for example "graphCyclicObject"
                     // or "straighttableCyclicObject".
-                    var obj = new QvSheetItem(node.ObjectId) { Type = ttype + "CyclicObject", Name = node.Name, ParentSheet = sheet };
+                    var obj = new QvSheetItem(node.ObjectId) { Type = lowerType + "CyclicObject", Name = node.Name, ParentSheet = sheet };
                     sheet.Children.Add(obj);
                 }
             }
@@ -260,21 +260,21 @@ namespace velridex.Parser.Xml
         /// Turns a "=Minstring('x')" style expression into the text between the first pair of
         /// single quotes. Without a closing quote it logs and keeps the original.
         /// </summary>
-        private static string FixTranslation(string str)
+        private static string FixTranslation(string text)
         {
-            if (!str.StartsWith("=Minstring")) return str;
+            if (!text.StartsWith("=Minstring")) return text;
             try
             {
-                var s = str;
+                var s = text;
                 s = s.Substring(s.IndexOf("'", System.StringComparison.Ordinal) + 1);
                 s = s.Substring(0, s.IndexOf("'", System.StringComparison.Ordinal));
-                str = s;
+                text = s;
             }
             catch (System.Exception exc)
             {
                 Logger.Log(exc, "");
             }
-            return str;
+            return text;
         }
     }
 }
