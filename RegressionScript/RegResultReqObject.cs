@@ -154,9 +154,9 @@ namespace RegressionScript.RegressionScript
         ///<returns>True if the requestedobject is equal, false otherwise.</returns>
         public bool Equals(RegResultReqObject regResultReqObject, XmlWriter diffReportXmlWriter, Dispatcher uiDispatcher, ObservableCollection<ReturnObjectDetails> returnObjectDetailsCollection = null)
         {
-            // "diff" is true while no difference has been found. It is the return value, so true
-            // means the two requests are equal.
-            var diff = true;
+            // isEqual stays true until a difference is found. It is the return value, so true means
+            // the two requests are equal.
+            var isEqual = true;
 
             // Compare the number of returnedobjects
             var uniqueIds = _returnedObjects.Cast<RegResultRetObject>().Where(retObject => regResultReqObject._returnedObjects.Any(x => x.Id.Equals(retObject.Id)) == false).Select(retObject => retObject.Id).ToList();
@@ -222,7 +222,7 @@ namespace RegressionScript.RegressionScript
                     // A returned object present on only one side always counts as one check and
                     // one difference for its id.
                     UpdateRetObjectCollection(uniqueId, true, returnObjectDetailsCollection, uiDispatcher);
-                    diff = false;
+                    isEqual = false;
                 }
 
                 foreach (string uniqueId in uniqueIdsOtherObject)
@@ -271,7 +271,7 @@ namespace RegressionScript.RegressionScript
                     diffReportXmlWriter.WriteEndElement();
 
                     UpdateRetObjectCollection(uniqueId, true, returnObjectDetailsCollection, uiDispatcher);
-                    diff = false;
+                    isEqual = false;
                 }
             }
 
@@ -303,7 +303,7 @@ namespace RegressionScript.RegressionScript
                 // RegResultRetObject.Equals is not used for this.
                 if (!string.IsNullOrWhiteSpace(diffXmlReport.InnerXml))
                 {
-                    diff = false;
+                    isEqual = false;
                 }
 
                 // Only the totals update is guarded. A failure here is logged, and the rest of the
@@ -318,7 +318,7 @@ namespace RegressionScript.RegressionScript
             }
             
 
-            return diff;
+            return isEqual;
         }
 
         private void UpdateRetObjectCollection(string id, bool diff, ObservableCollection<ReturnObjectDetails> returnObjectDetailsCollection, Dispatcher uiDispatcher)
