@@ -283,7 +283,7 @@ namespace RegressionScript.RegressionScript
                 XmlElement diffXmlReport;
                 // commonIds holds only ids that also exist on the other side, so this First has a
                 // match.
-                var noDiffResult = returnObject.Equals(regResultReqObject._returnedObjects.First(x => x.Id.Equals(returnObject.Id)), out diffXmlReport);
+                var differs = returnObject.Differs(regResultReqObject._returnedObjects.First(x => x.Id.Equals(returnObject.Id)), out diffXmlReport);
 
                 diffReportXmlWriter.WriteStartElement("returnedobject");
 
@@ -300,7 +300,7 @@ namespace RegressionScript.RegressionScript
                 diffReportXmlWriter.WriteEndElement();
 
                 // Only a non-blank diff report marks the request as different. The return value of
-                // RegResultRetObject.Equals is not used for this.
+                // RegResultRetObject.Differs is not used for this.
                 if (!string.IsNullOrWhiteSpace(diffXmlReport.InnerXml))
                 {
                     isEqual = false;
@@ -312,7 +312,7 @@ namespace RegressionScript.RegressionScript
                 {
                     // This passes the comparison result as the "diff" flag. When that flag is
                     // true, SubUpdateRetObjectCollection increments TotDiffs as well as TotCount.
-                    UpdateRetObjectCollection(commonId, noDiffResult, returnObjectDetailsCollection, uiDispatcher);
+                    UpdateRetObjectCollection(commonId, differs, returnObjectDetailsCollection, uiDispatcher);
                 }
                 catch (System.Exception ex) { Logger.Log(ex, "RegResultReqObject::Equals"); } 
             }

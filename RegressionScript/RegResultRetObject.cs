@@ -372,7 +372,7 @@ namespace RegressionScript.RegressionScript
             }
         }
 
-        public bool Equals(RegResultRetObject retObject, out XmlElement retObjectNode)
+        public bool Differs(RegResultRetObject retObject, out XmlElement retObjectNode)
         {
             XmlDocument xmldoc = new XmlDocument();
             retObjectNode = xmldoc.CreateElement("RetObjectNode");
