@@ -298,12 +298,12 @@ namespace RegressionScript.RegressionScript
                             string node2Value = Regex.Replace(node2.Attributes[attribute].Value, @"\s", "");
                             // Whitespace is removed before the compare, but the compare stays
                             // case-sensitive. CompareAttributes ignores case instead.
-                            bool isAttributeDiff = node1Value.Equals(node2Value);
-                            if (!isAttributeDiff)
+                            bool isAttributeEqual = node1Value.Equals(node2Value);
+                            if (!isAttributeEqual)
                             {
                                 localDiffHintsList.Add(DiffHint.AttributeDiff);
                             }
-                            return !isAttributeDiff;
+                            return !isAttributeEqual;
                         });
                         if (isDiff) break;
                         if (xpathObject.Children.Any())
