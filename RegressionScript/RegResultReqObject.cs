@@ -159,14 +159,14 @@ namespace RegressionScript.RegressionScript
             var isEqual = true;
 
             // Compare the number of returnedobjects
-            var uniqueIds = _returnedObjects.Cast<RegResultRetObject>().Where(retObject => regResultReqObject._returnedObjects.Any(x => x.Id.Equals(retObject.Id)) == false).Select(retObject => retObject.Id).ToList();
-            var uniqueIdsOtherObject = regResultReqObject._returnedObjects.Cast<RegResultRetObject>().Where(retObject => _returnedObjects.Any(x => x.Id.Equals(retObject.Id)) == false).Select(retObject => retObject.Id).ToList();
+            var uniqueIds = _returnedObjects.Where(retObject => regResultReqObject._returnedObjects.Any(x => x.Id.Equals(retObject.Id)) == false).Select(retObject => retObject.Id).ToList();
+            var uniqueIdsOtherObject = regResultReqObject._returnedObjects.Where(retObject => _returnedObjects.Any(x => x.Id.Equals(retObject.Id)) == false).Select(retObject => retObject.Id).ToList();
             // Ids of this object's returned objects that the other request also has. For example,
             // if this side has {A, B} and the other has {B, C}, then uniqueIds is {A},
             // uniqueIdsOtherObject is {C} and commonIds is {B}. The query is lazy and is only
             // enumerated in the loop below. A repeated id on this side appears here more than
             // once, and each pass compares the first match again.
-            var commonIds = _returnedObjects.Cast<RegResultRetObject>().Where(retObject => uniqueIds.Any(x => x.Equals(retObject.Id)) == false).Select(retObject => retObject.Id);
+            var commonIds = _returnedObjects.Where(retObject => uniqueIds.Any(x => x.Equals(retObject.Id)) == false).Select(retObject => retObject.Id);
 
             if (uniqueIds.Any() || uniqueIdsOtherObject.Any())
             {

@@ -249,7 +249,7 @@ namespace RegressionScript.RegressionScript
         {
             bool isDiff = false;
             List<DiffHint> localDiffHintsList = new List<DiffHint>();
-            List<RegXpathObject> xpathObjectList = regXpathObjectList.Cast<RegXpathObject>().Select(xpo => xpo).ToList();
+            List<RegXpathObject> xpathObjectList = regXpathObjectList.ToList();
             foreach (RegXpathObject xpathObject in xpathObjectList)
             {
                 XmlNodeList nodeList1 = commonNode1.SelectNodes(xpathObject.Xpath);
@@ -381,30 +381,30 @@ namespace RegressionScript.RegressionScript
             // enumerated, including inside the commonValues filter. Names are matched with
             // case-sensitive ordinal Equals.
             IEnumerable<string> uniqueValues1 =
-                Values.Cast<XmlNode>().Select(node => new { node, node.Attributes }).Where(a => a.Attributes != null)
+                Values.Select(node => new { node, node.Attributes }).Where(a => a.Attributes != null)
                     .Where(a => !retObject.Values.Any(x => x.Attributes != null && x.Attributes["name"].Value.Equals(a.Attributes["name"].Value)))
                     .Select(a => a.Attributes["name"].Value);
             IEnumerable<string> uniqueValues2 =
-                retObject.Values.Cast<XmlNode>().Select(node => new { node, node.Attributes }).Where(a => a.Attributes != null)
+                retObject.Values.Select(node => new { node, node.Attributes }).Where(a => a.Attributes != null)
                     .Where(a => !Values.Any(x => x.Attributes != null && x.Attributes["name"].Value.Equals(a.Attributes["name"].Value)))
                     .Select(a => a.Attributes["name"].Value);
             // Common entries are this object's entries whose name is not unique to it. If two
             // entries share a name, that name is listed once per entry.
             List<string> commonValues =
-                Values.Cast<XmlNode>().Select(node => new { node, node.Attributes }).Where(a => a.Attributes != null)
+                Values.Select(node => new { node, node.Attributes }).Where(a => a.Attributes != null)
                         .Where(a => !uniqueValues1.Any(x => x.Equals(a.Attributes["name"].Value)))
                         .Select(a => a.Attributes["name"].Value)
                         .ToList();
             IEnumerable<string> uniqueActions1 =
-                Actions.Cast<XmlNode>().Select(node => new { node, node.Attributes }).Where(a => a.Attributes != null)
+                Actions.Select(node => new { node, node.Attributes }).Where(a => a.Attributes != null)
                     .Where(a => !retObject.Actions.Any(x => x.Attributes != null && x.Attributes["name"].Value.Equals(a.Attributes["name"].Value)))
                     .Select(a => a.Attributes["name"].Value);
             IEnumerable<string> uniqueActions2 =
-                retObject.Actions.Cast<XmlNode>().Select(node => new { node, node.Attributes }).Where(a => a.Attributes != null)
+                retObject.Actions.Select(node => new { node, node.Attributes }).Where(a => a.Attributes != null)
                     .Where(a => !Actions.Any(x => x.Attributes != null && x.Attributes["name"].Value.Equals(a.Attributes["name"].Value)))
                     .Select(a => a.Attributes["name"].Value);
             List<string> commonActions =
-                Actions.Cast<XmlNode>().Select(node => new { node, node.Attributes }).Where(a => a.Attributes != null)
+                Actions.Select(node => new { node, node.Attributes }).Where(a => a.Attributes != null)
                     .Where(a => !uniqueActions1.Any(x => x.Equals(a.Attributes["name"].Value)))
                     .Select(a => a.Attributes["name"].Value).ToList();
             // UseXpaths picks between the configured xpath checks and the generic attribute and
