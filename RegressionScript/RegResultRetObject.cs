@@ -600,8 +600,7 @@ namespace RegressionScript.RegressionScript
             {
                 result.Add(SortElementAttributes(childElement, excludeAttributes));
             }
-            xElement = result;
-            return xElement;
+            return result;
         }
 
         private void CompareAttributes(string attributeName, string compareValue1, string compareValue2, XmlDocument xmldoc, string testId1, string testId2, ref XmlElement commonAttributesDiffNode)
