@@ -103,7 +103,7 @@ namespace RegressionScript.RegressionScript
             }
         }
 
-        private bool CompareXpaths(ReturnObjectsData returnobject, RegResultRetObject retObject, XmlDocument xmldoc, IEnumerable<string> uniqueValues1, IEnumerable<string> uniqueValues2, List<string> commonValues, IEnumerable<string> uniqueActions1, IEnumerable<string> uniqueActions2, List<string> commonActions, ref XmlElement retObjectNode)
+        private bool CompareXpaths(ReturnObjectsData returnObjectsData, RegResultRetObject retObject, XmlDocument xmldoc, IEnumerable<string> uniqueValues1, IEnumerable<string> uniqueValues2, List<string> commonValues, IEnumerable<string> uniqueActions1, IEnumerable<string> uniqueActions2, List<string> commonActions, ref XmlElement retObjectNode)
         {
             string testId1 = TestId;
             string testId2 = retObject.TestId;
@@ -171,15 +171,15 @@ namespace RegressionScript.RegressionScript
                     // Only when a configured xpath shows a difference are the xpath results of
                     // both tests written. This writes all configured xpaths, not just the ones
                     // that differ.
-                    if (returnobject.UseXpaths && DoXpathDiff(returnobject.XpathList, commonNode1, commonNode2, out diffHintList))
+                    if (returnObjectsData.UseXpaths && DoXpathDiff(returnObjectsData.XpathList, commonNode1, commonNode2, out diffHintList))
                     {
                         XmlElement testNode = xmldoc.CreateElement("Test");
                         testNode.SetAttribute("id", testId1);
-                        BuildXpathNodes(xmldoc, commonNode1, returnobject.XpathList, ref testNode);
+                        BuildXpathNodes(xmldoc, commonNode1, returnObjectsData.XpathList, ref testNode);
 
                         XmlElement testNode2 = xmldoc.CreateElement("Test");
                         testNode2.SetAttribute("id", testId2);
-                        BuildXpathNodes(xmldoc, commonNode2, returnobject.XpathList, ref testNode2);
+                        BuildXpathNodes(xmldoc, commonNode2, returnObjectsData.XpathList, ref testNode2);
 
                         if (diffHintList.Any())
                         {
@@ -409,10 +409,10 @@ namespace RegressionScript.RegressionScript
                     .Select(a => a.Attributes["name"].Value).ToList();
             // UseXpaths picks between the configured xpath checks and the generic attribute and
             // data compare below.
-            ReturnObjectsData returnobject = new ReturnObjectsData(_type, _help);
-            if (returnobject.UseXpaths)
+            ReturnObjectsData returnObjectsData = new ReturnObjectsData(_type, _help);
+            if (returnObjectsData.UseXpaths)
             {
-                return CompareXpaths(returnobject, retObject, xmldoc, uniqueValues1, uniqueValues2, commonValues,
+                return CompareXpaths(returnObjectsData, retObject, xmldoc, uniqueValues1, uniqueValues2, commonValues,
                     uniqueActions1, uniqueActions2, commonActions, ref retObjectNode);
             }
             else
